@@ -1,0 +1,10 @@
+namespace GUI.UserControls
+{
+	public interface IDetailControl
+	{
+		/// <summary>
+		/// Reapplies the control's texts for the current interface language.
+		/// </summary>
+		void UpdateLanguage();
+	}
+}
