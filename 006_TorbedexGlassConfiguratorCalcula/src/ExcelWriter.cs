@@ -430,7 +430,9 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             //Commit the garbage collector
             try
             {
-                Marshal.ReleaseComObject(obj);
+                // A managed object has no COM reference to release.
+                if (Marshal.IsComObject(obj))
+                    Marshal.ReleaseComObject(obj);
                 // Clears only the local parameter and leaves the caller's field unchanged.
                 obj = null;
             }

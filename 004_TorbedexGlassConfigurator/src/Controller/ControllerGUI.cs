@@ -147,8 +147,8 @@ namespace Torbedex.GlassConfigurator.Controller
         }
 
         /// <summary>
-        /// A value of 1 selects the first reference set and Norm.EN_410_1, and 2 selects the second
-        /// reference set and Norm.par26302_2. Any other value loads no new references and leaves
+        /// A value of 1 selects the first reference set and Norm.EN410, and 2 selects the second
+        /// reference set and Norm.GOST. Any other value loads no new references and leaves
         /// the Constraints norm at its default.
         /// </summary>
         public int CurrentIso
@@ -1429,14 +1429,14 @@ namespace Torbedex.GlassConfigurator.Controller
                 //referenzwerte einlesen
                 references = myConnector.ReadAllReferenceValuesFromDatabase();
                 //exportieren ist auch eine option bei constraints
-                cons.Norm = Norm.EN_410_1;
+                cons.Norm = Norm.EN410;
             }
             if (currentIso == 2)
             {
                 //referenzwerte einlesen
                 references = myConnector.ReadAllReferenceValuesFromDatabaseGOST();
                 //exportieren ist auch eine option bei constraints
-                cons.Norm = Norm.par26302_2;
+                cons.Norm = Norm.GOST;
             }
 
             //alle messwerte eines gewählten Float wird einzelnzen auslsesen
