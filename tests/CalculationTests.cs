@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ClosedXML.Excel;
 using System.Drawing;
 using Torbedex.GlassConfigurator.CalculationCore;
 using Torbedex.GlassConfigurator.QuavoTix;
@@ -40,22 +43,59 @@ namespace Torbedex.GlassConfigurator.Tests
             return rv;
         }
 
-        [Fact]
-        public void SinglePaneLightTransmissionIsTheWeightedMeanOfItsSpectrum()
+        private static Float ClearPane()
         {
             Float pane = new Float(4, 1, "M", "Clear", "Float", Color.White);
             Measurement m = new Measurement(4);
             for (int l = 300; l <= 2500; l += 10)
             {
-                m.MeasurementItems.Add(new MeasurementItem(l, l <= 580 ? 0.9 : 0.8, 0.08, 0.08));
+                m.MeasurementItems.Add(new MeasurementItem(l, l <= 580 ? 0.9 : 0.8, 0.08, 0.07));
             }
             pane.AddFloatMeasurement(m);
+            return pane;
+        }
+
+        private static Constraints En410Here()
+        {
             Constraints cons = new Constraints();
             cons.Norm = Norm.EN410;
             cons.Slope = 90;
             cons.Location = "Here";
+            return cons;
+        }
 
-            INormResult result = new EN410_GOST().calculate(new List<IConfigurationElement> { pane }, FlatReferences(), cons);
+        [Fact]
+        public void ExportWritesCoverSheetAndSpectralRows()
+        {
+            ExcelExportPropertys eep = new ExcelExportPropertys();
+            eep.ProjectName = "Tower";
+            eep.CompanyName = "Glazier";
+            eep.UserName = "Ann";
+            eep.FilePathName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xls");
+
+            INormResult result = new EN410_GOST().calculate(new List<IConfigurationElement> { ClearPane() }, FlatReferences(), En410Here(), eep);
+
+            using (XLWorkbook book = new XLWorkbook(File.OpenRead(eep.FilePathName)))
+            {
+                IXLWorksheet cover = book.Worksheet("Description");
+                IXLCell project = cover.Search("Project name:").Single();
+                Assert.Equal("Tower", project.CellRight().GetString());
+                Assert.Equal("Glazier", project.CellBelow().CellRight().GetString());
+                Assert.Equal("Ann", project.CellBelow().CellBelow().CellRight().GetString());
+                IXLWorksheet spectrum = book.Worksheet("300-2500nm, 10nm steps");
+                Assert.Equal("Lambda", spectrum.Cell(1, 1).GetString());
+                Assert.Equal(300, spectrum.Cell(2, 1).GetDouble());
+                Assert.Equal(result.SpectralValues[300].Tau, spectrum.Cell(2, 2).GetDouble());
+                Assert.Equal(result.SpectralValues[300].RhoIn, spectrum.Cell(2, 4).GetDouble());
+                Assert.Equal(3, book.Worksheets.Count);
+            }
+            File.Delete(eep.FilePathName);
+        }
+
+        [Fact]
+        public void SinglePaneLightTransmissionIsTheWeightedMeanOfItsSpectrum()
+        {
+            INormResult result = new EN410_GOST().calculate(new List<IConfigurationElement> { ClearPane() }, FlatReferences(), En410Here());
 
             // 380..580 nm: 21 values of 0.9, 590..780 nm: 20 values of 0.8.
             Assert.Equal(System.Math.Round((21 * 0.9 + 20 * 0.8) / 41 * 100, 1), result.TauV);

@@ -37,10 +37,7 @@ namespace Microsoft.Office.Interop.Excel
                            object TextVisualLayout, object Local)
         {
             fileName = (string)Filename;
-            using (FileStream stream = File.Create(fileName))
-            {
-                book.SaveAs(stream);
-            }
+            Write();
         }
 
         /// <summary>
@@ -54,13 +51,20 @@ namespace Microsoft.Office.Interop.Excel
             }
             if (SaveChanges is bool save && save && fileName != null)
             {
-                using (FileStream stream = File.Create(fileName))
-                {
-                    book.SaveAs(stream);
-                }
+                Write();
             }
             book.Dispose();
             book = null;
+        }
+
+        /// <summary>
+        /// ClosedXML reads a later save back from the stream it saved to, so that stays open.
+        /// </summary>
+        private void Write()
+        {
+            MemoryStream stream = new MemoryStream();
+            book.SaveAs(stream);
+            File.WriteAllBytes(fileName, stream.ToArray());
         }
     }
 }
