@@ -100,5 +100,23 @@ namespace Torbedex.GlassConfigurator.Tests
             // 380..580 nm: 21 values of 0.9, 590..780 nm: 20 values of 0.8.
             Assert.Equal(System.Math.Round((21 * 0.9 + 20 * 0.8) / 41 * 100, 1), result.TauV);
         }
+
+        [Fact]
+        public void APaneIsConvertedFromTheMeasurementNearestToItsThickness()
+        {
+            Float measuredAt4 = ClearPane();
+            measuredAt4.Thickness = 5;
+            Float alsoMeasuredAt8 = new Float(5, 1, "M", "Clear", "Float", Color.White);
+            Measurement dark = new Measurement(8);
+            for (int l = 300; l <= 2500; l += 10)
+            {
+                dark.MeasurementItems.Add(new MeasurementItem(l, 0.5, 0.08, 0.07));
+            }
+            alsoMeasuredAt8.AddFloatMeasurement(dark);
+            alsoMeasuredAt8.AddFloatMeasurement(ClearPane().FloatMeasurements[0]);
+
+            double expected = new EN410_GOST().calculate(new List<IConfigurationElement> { measuredAt4 }, FlatReferences(), En410Here()).TauV;
+            Assert.Equal(expected, new EN410_GOST().calculate(new List<IConfigurationElement> { alsoMeasuredAt8 }, FlatReferences(), En410Here()).TauV);
+        }
     }
 }

@@ -490,8 +490,8 @@ namespace Torbedex.GlassConfigurator.Connector
             result.HasValues = false;
             foreach (DataRow dr in myCon.GetDataTableFromQuery("select [GlasConfigurationKey], [GlasConfigurationReverseKey], [R_w], [C], [C_tr] from [v_GlasConfiguration]").Rows)
             {
-                string ForwardKey = dr["[GlasConfigurationKey]"].ToString();
-                string BackwardKey = dr["[GlasConfigurationReverseKey]"].ToString();
+                string ForwardKey = dr["GlasConfigurationKey"].ToString();
+                string BackwardKey = dr["GlasConfigurationReverseKey"].ToString();
 
                 int numberOfZeroInFront = 0;
                 for (int i = 0; i < BackwardKey.Length; i++)
@@ -512,13 +512,13 @@ namespace Torbedex.GlassConfigurator.Connector
                 for (int i = 0; i < configurationHash.Length; configurationHash = configurationHash.Replace("-0-", "--"), configurationHash = configurationHash.Replace(",", "."), i++) { }
                 if (ForwardKey == configurationHash)
                 {
-                    result = new SoundReductionResult(Convert.ToDouble(dr["[R_w]"].ToString()), Convert.ToDouble(dr["[C]"].ToString()), Convert.ToDouble(dr["[C_tr]"].ToString()));
+                    result = new SoundReductionResult(Convert.ToDouble(dr["R_w"].ToString()), Convert.ToDouble(dr["C"].ToString()), Convert.ToDouble(dr["C_tr"].ToString()));
                     result.HasValues = true;
                     break;
                 }
                 else if (BackwardKey == configurationHash)
                 {
-                    result = new SoundReductionResult(Convert.ToDouble(dr["[R_w]"].ToString()), Convert.ToDouble(dr["[C]"].ToString()), Convert.ToDouble(dr["[C_tr]"].ToString()));
+                    result = new SoundReductionResult(Convert.ToDouble(dr["R_w"].ToString()), Convert.ToDouble(dr["C"].ToString()), Convert.ToDouble(dr["C_tr"].ToString()));
                     result.HasValues = true;
                     break;
                 }

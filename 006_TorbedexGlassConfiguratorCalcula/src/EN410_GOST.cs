@@ -1290,7 +1290,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             {
                 if (Math.Abs(thickness - item.Thickness) < lastDeviation)
                 {
-                    lastDeviation = thickness - item.Thickness;
+                    lastDeviation = Math.Abs(thickness - item.Thickness);
                     rightAmountMeasurement = item;
                 }
                 else if (Math.Abs(thickness - item.Thickness).Equals(0.0))
