@@ -67,7 +67,7 @@ namespace Torbedex.GlassConfigurator.Tests
             Assert.Equal("1.0.0.0", c.GetMinimumApplicationVersion());
             Assert.Equal(20261224120000, c.GetDatabaseCreationDate(Shipped.Database));
             FTPproperties server = c.GetServers().Single();
-            Assert.Equal("localhost", server.FTPname);
+            Assert.Equal("localhost:2121", server.FTPname);
             Assert.Equal("anonymous", server.FTPuser);
 
             Assert.Equal(new[] { "Berlin", "Moskau" }, c.GetLocations());

@@ -154,7 +154,7 @@ namespace GUI.PDFs
                 {
                     fileData = request.DownloadData("ftp://" + Adress + "/" + remoteFolder + "/" + filename);
                 }
-                FileStream file = File.Create(destinationFolder + "\\" + destinationFile);
+                FileStream file = File.Create(destinationFolder + "/" + destinationFile);
                 file.Write(fileData, 0, fileData.Length);
                 file.Close();
             }
@@ -245,7 +245,7 @@ namespace GUI.PDFs
 
                 try
                 {
-                    foreach (var item in System.IO.Directory.EnumerateDirectories(this.currentLocation + "\\"+RootFolder+"\\"))
+                    foreach (var item in System.IO.Directory.EnumerateDirectories(this.currentLocation + "/"+RootFolder+"/"))
                     {
                         this.folders4Delete.Add(item);
                     }
@@ -253,7 +253,7 @@ namespace GUI.PDFs
                 catch { }
                 try
                 {
-                    foreach (var item in System.IO.Directory.EnumerateFiles(this.currentLocation + "\\"+RootFolder+"\\"))
+                    foreach (var item in System.IO.Directory.EnumerateFiles(this.currentLocation + "/"+RootFolder+"/"))
                     {
                         this.files4Delete.Add(item);
                     }
@@ -275,36 +275,36 @@ namespace GUI.PDFs
                         int FileSize = 0;
                         FileSize = this.GetFileSize(RootFolder, item);
                         // Existiert eine Datei hier zu nicht? = > Zeit für ein Update
-                        if (!System.IO.File.Exists(this.currentLocation + "\\" + RootFolder + "\\" + item))
+                        if (!System.IO.File.Exists(this.currentLocation + "/" + RootFolder + "/" + item))
                         {
-                            this.files4Copy.Add(currentLocation + "\\" + RootFolder + "\\" + item);
+                            this.files4Copy.Add(currentLocation + "/" + RootFolder + "/" + item);
                             this.updateSizeKB += FileSize;
                         }
                         //eine Datei hier lokal Vorhanden?
-                        if (System.IO.File.Exists(this.currentLocation + "\\" + RootFolder + "\\" + item) && FileSize != ((int)new FileInfo(this.currentLocation + "\\" + RootFolder + "\\" + item).Length / 1024))
+                        if (System.IO.File.Exists(this.currentLocation + "/" + RootFolder + "/" + item) && FileSize != ((int)new FileInfo(this.currentLocation + "/" + RootFolder + "/" + item).Length / 1024))
                         {
-                            this.files4Copy.Add(currentLocation + "\\" + RootFolder + "\\" + item);
+                            this.files4Copy.Add(currentLocation + "/" + RootFolder + "/" + item);
                         }
                         else
                         {
-                            this.files4Delete.Remove(currentLocation + "\\" + RootFolder + "\\" + item);
+                            this.files4Delete.Remove(currentLocation + "/" + RootFolder + "/" + item);
                         }
                     }
                     if (!item.Contains(".") && item != "Database")
                     {
                         //ist hier ein Ordner vorhanden?
-                        if (System.IO.Directory.Exists(this.currentLocation + "\\" + RootFolder + "\\" + item) == false)
+                        if (System.IO.Directory.Exists(this.currentLocation + "/" + RootFolder + "/" + item) == false)
                         {
-                            this.folders4Copy.Add(currentLocation + "\\" + RootFolder + "\\" + item);
+                            this.folders4Copy.Add(currentLocation + "/" + RootFolder + "/" + item);
                         }
                         //ist der Ordner hier lokal vorhanden?
-                        if (System.IO.Directory.Exists(this.currentLocation + "\\" + RootFolder + "\\" + item))
+                        if (System.IO.Directory.Exists(this.currentLocation + "/" + RootFolder + "/" + item))
                         {
-                            this.folders4Delete.Remove(currentLocation + "\\" + RootFolder + "\\" + item);
+                            this.folders4Delete.Remove(currentLocation + "/" + RootFolder + "/" + item);
                         }
                         if (GetFileList(RootFolder).Count > 0)
                         {
-                            CheckForNewDocuments(RootFolder + "\\" + item);
+                            CheckForNewDocuments(RootFolder + "/" + item);
                         }
                     }
                 }
@@ -408,7 +408,7 @@ namespace GUI.PDFs
         /// </summary>
         public void SyncDatabase()
         {
-            DownloadFile(DatabaseFolderName, databasefilename, currentLocation + "\\Database\\", "Torbedex_Flachglas_Konfigurator_vNxt_new.db");
+            DownloadFile(DatabaseFolderName, databasefilename, currentLocation + "/Database/", "Torbedex_Flachglas_Konfigurator_vNxt_new.db");
         }
         #endregion
 
