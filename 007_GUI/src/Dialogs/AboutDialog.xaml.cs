@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using Torbedex.GlassConfigurator.WindowsController;
+using Translator = Torbedex.GlassConfigurator.WindowsController.Language;
 using GUI.Properties;
 
 namespace GUI.Dialogs

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using GUI.Properties;
-using Language = Torbedex.GlassConfigurator.WindowsController.Language;
+using Translator = Torbedex.GlassConfigurator.WindowsController.Language;
 
 namespace GUI.Dialogs
 {
@@ -44,24 +44,24 @@ namespace GUI.Dialogs
 
         private void UpdateLanguage()
         {
-            Title = Language.Translate("Settings", currentLanguage);
-            gbCompanyName.Header = Language.Translate("CompanyName", currentLanguage);
-            gbUserName.Header = Language.Translate("UserName", currentLanguage);
-            gbCompanyLogo.Header = Language.Translate("CompanyLogo", currentLanguage);
-            btCancel.Content = Language.Translate("Cancel", currentLanguage);
-            btSaveAndClose.Content = Language.Translate("Save and Close", currentLanguage);
-            gbLanguage.Header = Language.Translate("Language", currentLanguage);
-            gbRegion.Header = Language.Translate("Region", currentLanguage);
-            tiUser.Header = Language.Translate("UserSettings", currentLanguage);
-            tiApplication.Header = Language.Translate("ApplicationSettings", currentLanguage);
-            tiFTP.Header = Language.Translate("FTPSettings", currentLanguage);
-            cbVSGmessage.Content = Language.Translate("HideVSGwarning", currentLanguage);
-            gbFTPserver.Header = Language.Translate("FTPserver", currentLanguage);
-            gbFTPuser.Header = Language.Translate("FTPuser", currentLanguage);
-            gbFTPpassword.Header = Language.Translate("FTPpassword", currentLanguage);
-            cbCheckFTP.Content = Language.Translate("CheckUpdates", currentLanguage);
-            btLogoClear.Content = Language.Translate("ClearLogo", currentLanguage);
-            btFilename.Content = Language.Translate("SelectFile", currentLanguage);
+            Title = Translator.Translate("Settings", currentLanguage);
+            gbCompanyName.Header = Translator.Translate("CompanyName", currentLanguage);
+            gbUserName.Header = Translator.Translate("UserName", currentLanguage);
+            gbCompanyLogo.Header = Translator.Translate("CompanyLogo", currentLanguage);
+            btCancel.Content = Translator.Translate("Cancel", currentLanguage);
+            btSaveAndClose.Content = Translator.Translate("Save and Close", currentLanguage);
+            gbLanguage.Header = Translator.Translate("Language", currentLanguage);
+            gbRegion.Header = Translator.Translate("Region", currentLanguage);
+            tiUser.Header = Translator.Translate("UserSettings", currentLanguage);
+            tiApplication.Header = Translator.Translate("ApplicationSettings", currentLanguage);
+            tiFTP.Header = Translator.Translate("FTPSettings", currentLanguage);
+            cbVSGmessage.Content = Translator.Translate("HideVSGwarning", currentLanguage);
+            gbFTPserver.Header = Translator.Translate("FTPserver", currentLanguage);
+            gbFTPuser.Header = Translator.Translate("FTPuser", currentLanguage);
+            gbFTPpassword.Header = Translator.Translate("FTPpassword", currentLanguage);
+            cbCheckFTP.Content = Translator.Translate("CheckUpdates", currentLanguage);
+            btLogoClear.Content = Translator.Translate("ClearLogo", currentLanguage);
+            btFilename.Content = Translator.Translate("SelectFile", currentLanguage);
         }
 
         private void LoadData()
@@ -69,7 +69,7 @@ namespace GUI.Dialogs
             FillLanguageComboBox();
             FillRegionComboBox();
             ofd = new System.Windows.Forms.OpenFileDialog();
-            cbLanguage.SelectedItem = Language.Translate(currentLanguage, currentLanguage);
+            cbLanguage.SelectedItem = Translator.Translate(currentLanguage, currentLanguage);
             // Save and Cancel are wired here, not in XAML, so LoadData must run only once or each
             // click would run twice.
             btCancel.Click += new RoutedEventHandler(btCancel_Click);
@@ -89,7 +89,7 @@ namespace GUI.Dialogs
             }
             catch (Exception)
             {
-                tbFileName.Text = Language.Translate("ImageNotFound", currentLanguage) + ": " + Settings.Default.CompanyLogoFullPath;
+                tbFileName.Text = Translator.Translate("ImageNotFound", currentLanguage) + ": " + Settings.Default.CompanyLogoFullPath;
             }
             tbUserName.Text = Settings.Default.UserName;
             tbCompanyName.Text = Settings.Default.CompanyName;
@@ -106,7 +106,7 @@ namespace GUI.Dialogs
         {
             if (tbUserName.Text == "" || tbCompanyName.Text == "" || cbRegion.SelectedItem == null)
             {
-                MessageBox.Show(Language.Translate("EnterUserAndCompanyAndRegion", currentLanguage));
+                MessageBox.Show(Translator.Translate("EnterUserAndCompanyAndRegion", currentLanguage));
                 return;
             }
             Settings.Default.UserName = tbUserName.Text;
@@ -119,7 +119,7 @@ namespace GUI.Dialogs
             Settings.Default.CheckUpdates = cbCheckFTP.IsChecked.Value;
             // The combo shows language names in the current language. ReTranslate maps the shown
             // name back to the value kept in settings.
-            Settings.Default.Language = Language.ReTranslate(currentLanguage, cbLanguage.SelectedItem.ToString());
+            Settings.Default.Language = Translator.ReTranslate(currentLanguage, cbLanguage.SelectedItem.ToString());
             Settings.Default.Region = cbRegion.SelectedItem.ToString();
             Settings.Default.Save();
             DialogResult = true;
@@ -143,7 +143,7 @@ namespace GUI.Dialogs
         {
             // Map the chosen item back using the old language before the refill replaces the items
             // with names in the new one.
-            currentLanguage = Language.ReTranslate(currentLanguage, cbLanguage.SelectedItem.ToString());
+            currentLanguage = Translator.ReTranslate(currentLanguage, cbLanguage.SelectedItem.ToString());
             FillLanguageComboBox();
             UpdateLanguage();
         }
@@ -154,22 +154,22 @@ namespace GUI.Dialogs
             // ToString on a null SelectedItem.
             cbLanguage.SelectionChanged -= new SelectionChangedEventHandler(cbLanguage_SelectionChanged);
             cbLanguage.Items.Clear();
-            cbLanguage.Items.Add(Language.Translate("Czech", currentLanguage));
-            cbLanguage.Items.Add(Language.Translate("Dutch", currentLanguage));
-            cbLanguage.Items.Add(Language.Translate("English", currentLanguage));
-            cbLanguage.Items.Add(Language.Translate("French", currentLanguage));
-            cbLanguage.Items.Add(Language.Translate("German", currentLanguage));
-            cbLanguage.Items.Add(Language.Translate("Hungarian", currentLanguage));
-            cbLanguage.Items.Add(Language.Translate("Italian", currentLanguage));
-            cbLanguage.Items.Add(Language.Translate("Polish", currentLanguage));
-            cbLanguage.Items.Add(Language.Translate("Romanian", currentLanguage));
-            cbLanguage.Items.Add(Language.Translate("Russian", currentLanguage));
-            cbLanguage.Items.Add(Language.Translate("Spanish", currentLanguage));
-            cbLanguage.Items.Add(Language.Translate("Swedish", currentLanguage));
-            cbLanguage.Items.Add(Language.Translate("Turkish", currentLanguage));
+            cbLanguage.Items.Add(Translator.Translate("Czech", currentLanguage));
+            cbLanguage.Items.Add(Translator.Translate("Dutch", currentLanguage));
+            cbLanguage.Items.Add(Translator.Translate("English", currentLanguage));
+            cbLanguage.Items.Add(Translator.Translate("French", currentLanguage));
+            cbLanguage.Items.Add(Translator.Translate("German", currentLanguage));
+            cbLanguage.Items.Add(Translator.Translate("Hungarian", currentLanguage));
+            cbLanguage.Items.Add(Translator.Translate("Italian", currentLanguage));
+            cbLanguage.Items.Add(Translator.Translate("Polish", currentLanguage));
+            cbLanguage.Items.Add(Translator.Translate("Romanian", currentLanguage));
+            cbLanguage.Items.Add(Translator.Translate("Russian", currentLanguage));
+            cbLanguage.Items.Add(Translator.Translate("Spanish", currentLanguage));
+            cbLanguage.Items.Add(Translator.Translate("Swedish", currentLanguage));
+            cbLanguage.Items.Add(Translator.Translate("Turkish", currentLanguage));
             // The item is matched by string. Translate(currentLanguage, currentLanguage) gives the
             // language's name in that language.
-            cbLanguage.SelectedItem = Language.Translate(currentLanguage, currentLanguage);
+            cbLanguage.SelectedItem = Translator.Translate(currentLanguage, currentLanguage);
             cbLanguage.SelectionChanged += new SelectionChangedEventHandler(cbLanguage_SelectionChanged);
         }
 
@@ -177,7 +177,7 @@ namespace GUI.Dialogs
         {
             // Items are appended without clearing, so fill only once. If the saved region is not
             // among them, nothing is selected and Save is refused.
-            foreach (string region in Language.GetRegions())
+            foreach (string region in Translator.GetRegions())
             {
                 cbRegion.Items.Add(region);
             }

@@ -1,4 +1,5 @@
 using Torbedex.GlassConfigurator.WindowsController;
+using Translator = Torbedex.GlassConfigurator.WindowsController.Language;
 using System.Collections.Generic;
 using System;
 using System.Windows;

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Torbedex.GlassConfigurator.QuavoTix;
 using Torbedex.GlassConfigurator.Controller;
 using Torbedex.GlassConfigurator.WindowsController;
+using Translator = Torbedex.GlassConfigurator.WindowsController.Language;
 using GUI.Properties;
 
 namespace GUI.UserControls {

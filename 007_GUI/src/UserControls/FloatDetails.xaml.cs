@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Torbedex.GlassConfigurator.Controller;
 using Torbedex.GlassConfigurator.QuavoTix;
 using Torbedex.GlassConfigurator.WindowsController;
+using Translator = Torbedex.GlassConfigurator.WindowsController.Language;
 
 namespace GUI.UserControls
 {
@@ -73,11 +74,11 @@ namespace GUI.UserControls
             // The same button creates or removes the laminate, and its caption follows vsgMode.
             if (vsgMode)
             {
-                btCreateVSG.Content = Language.Translate("DeleteVSG", currentLanguage);
+                btCreateVSG.Content = Translator.Translate("DeleteVSG", currentLanguage);
             }
             else
             {
-                btCreateVSG.Content = Language.Translate("CreateVSG", currentLanguage);
+                btCreateVSG.Content = Translator.Translate("CreateVSG", currentLanguage);
             }
         }
 
@@ -152,11 +153,11 @@ namespace GUI.UserControls
 
             if (vsgMode)
             {
-                btCreateVSG.Content = Language.Translate("DeleteVSG", currentLanguage);
+                btCreateVSG.Content = Translator.Translate("DeleteVSG", currentLanguage);
             }
             else
             {
-                btCreateVSG.Content = Language.Translate("CreateVSG", currentLanguage);
+                btCreateVSG.Content = Translator.Translate("CreateVSG", currentLanguage);
             }
         }
         #endregion
@@ -172,7 +173,7 @@ namespace GUI.UserControls
         /// </summary>
         private void expRight_Collapsed(object sender, RoutedEventArgs e)
         {
-            myController.RemoveLayer(glas, FloatSite.RightLayer);
+            myController.RemoveLayer(glas, FloatSite.Right);
             glas.RightLayer = null;
             FloatChanged(glas);
             InitiateLayerDetails();
@@ -188,7 +189,7 @@ namespace GUI.UserControls
             this.Cursor = System.Windows.Input.Cursors.Wait;
             try
             {
-                myController.AddLayer(glas, FloatSite.RightLayer);
+                myController.AddLayer(glas, FloatSite.Right);
                 glas = (Float)myController.GetConfigurationList()[position];
 
                 FloatChanged(glas);
@@ -196,14 +197,14 @@ namespace GUI.UserControls
             }
             catch
             {
-                System.Windows.MessageBox.Show(Language.Translate("NoLayersAvailable",currentLanguage));
+                System.Windows.MessageBox.Show(Translator.Translate("NoLayersAvailable",currentLanguage));
             }
             this.Cursor = System.Windows.Input.Cursors.Arrow;
         }
 
         private void expLeft_Collapsed(object sender, RoutedEventArgs e)
         {
-            myController.RemoveLayer(glas, FloatSite.LeftLayer);
+            myController.RemoveLayer(glas, FloatSite.Left);
             glas.LeftLayer = null;
             FloatChanged(glas);
             InitiateLayerDetails();
@@ -214,7 +215,7 @@ namespace GUI.UserControls
             this.Cursor = System.Windows.Input.Cursors.Wait;
             try
             {
-                myController.AddLayer(glas, FloatSite.LeftLayer);
+                myController.AddLayer(glas, FloatSite.Left);
                 glas = (Float)myController.GetConfigurationList()[position];
                 FloatChanged(glas);
                 InitiateLayerDetails();
@@ -222,7 +223,7 @@ namespace GUI.UserControls
             catch (Exception ex)
             {
                 // Unlike the right side, this message also includes the exception text.
-                System.Windows.MessageBox.Show(Language.Translate("NoLayersAvailable", currentLanguage) + "\n\n" + ex.ToString());
+                System.Windows.MessageBox.Show(Translator.Translate("NoLayersAvailable", currentLanguage) + "\n\n" + ex.ToString());
             }
             this.Cursor = System.Windows.Input.Cursors.Arrow;
         }
@@ -285,11 +286,11 @@ namespace GUI.UserControls
         {
             ClearLayersOnChange();
             cbProduct.SelectionChanged -= CBproduct_SelectionChanged;
-            Float checkThick = myController.GetFloatProducts(glas.ManufacturerName, Language.ReTranslate(currentLanguage, (String)((ComboBox)sender).SelectedItem).Replace("Substrate_", ""))[0];
+            Float checkThick = myController.GetFloatProducts(glas.ManufacturerName, Translator.ReTranslate(currentLanguage, (String)((ComboBox)sender).SelectedItem).Replace("Substrate_", ""))[0];
 
             // The 4 mm variant is preferred, otherwise the first product. Example: thicknesses 6,
             // 4, 8 give the 4 mm product; 6, 8 give the 6 mm one.
-            foreach (Float flo in myController.GetFloatProducts(glas.ManufacturerName, Language.ReTranslate(currentLanguage, (String)((ComboBox)sender).SelectedItem).Replace("Substrate_", "")))
+            foreach (Float flo in myController.GetFloatProducts(glas.ManufacturerName, Translator.ReTranslate(currentLanguage, (String)((ComboBox)sender).SelectedItem).Replace("Substrate_", "")))
             {
                 if (flo.Thickness == 4)
                 {
@@ -351,7 +352,7 @@ namespace GUI.UserControls
                 foreach (String itm in cbCategory.Items)
                 {
                     
-                    if (itm == Language.Translate("Substrate_" + item, currentLanguage))
+                    if (itm == Translator.Translate("Substrate_" + item, currentLanguage))
                     {
                         bo = false;
                     }
@@ -359,12 +360,12 @@ namespace GUI.UserControls
 
                 if (bo == true)
                 {
-                    cbCategory.Items.Add(Language.Translate("Substrate_" + item, currentLanguage));
+                    cbCategory.Items.Add(Translator.Translate("Substrate_" + item, currentLanguage));
                 }
             }
             foreach (String item in cbCategory.Items)
             {
-                if (item == Language.Translate("Substrate_" + glas.Category, currentLanguage))
+                if (item == Translator.Translate("Substrate_" + glas.Category, currentLanguage))
                 {
                     cbCategory.SelectedItem = item;
                 }
@@ -534,7 +535,7 @@ namespace GUI.UserControls
             {
                 expLeft.IsExpanded = true;
 
-                LayerDetails uc = new LayerDetails(glas.LeftLayer, glas, FloatSite.LeftLayer, myController);
+                LayerDetails uc = new LayerDetails(glas.LeftLayer, glas, FloatSite.Left, myController);
                 
                 uc.LayerChangedEvent += new EventHandler<MyLayerEventArgs>(ld_LayerChangedEvent);
                 expLeft.Content = uc;
@@ -545,7 +546,7 @@ namespace GUI.UserControls
             {
                 expRight.IsExpanded = true;
 
-                LayerDetails ud = new LayerDetails(glas.RightLayer, glas, FloatSite.RightLayer, myController);
+                LayerDetails ud = new LayerDetails(glas.RightLayer, glas, FloatSite.Right, myController);
                 ud.LayerChangedEvent += new EventHandler<MyLayerEventArgs>(ld_LayerChangedEvent);
                 expRight.Content = ud;
 
@@ -571,11 +572,11 @@ namespace GUI.UserControls
 
             if (vsgMode)
             {
-                btCreateVSG.Content = Language.Translate("DeleteVSG", currentLanguage);
+                btCreateVSG.Content = Translator.Translate("DeleteVSG", currentLanguage);
             }
             else
             {
-                btCreateVSG.Content = Language.Translate("CreateVSG", currentLanguage);
+                btCreateVSG.Content = Translator.Translate("CreateVSG", currentLanguage);
             }
 
         }
@@ -618,7 +619,7 @@ namespace GUI.UserControls
                 }
                 catch
                 {
-                    System.Windows.MessageBox.Show(Language.Translate("NoFilmsAvailable", currentLanguage));
+                    System.Windows.MessageBox.Show(Translator.Translate("NoFilmsAvailable", currentLanguage));
                 }
             }
         }
@@ -656,12 +657,12 @@ namespace GUI.UserControls
         public void UpdateLanguage()
         {
             currentLanguage = Properties.Settings.Default.Language;
-            gbManufacturer.Header = Language.Translate("Manufacturer", currentLanguage);
-            gbProduct.Header = Language.Translate("Product", currentLanguage);
-            gbThickness.Header = Language.Translate("Thickness", currentLanguage);
-            gbCategory.Header = Language.Translate("Category", currentLanguage);
-            expLeft.Header = Language.Translate("Layer", currentLanguage);
-            expRight.Header = Language.Translate("Layer", currentLanguage);
+            gbManufacturer.Header = Translator.Translate("Manufacturer", currentLanguage);
+            gbProduct.Header = Translator.Translate("Product", currentLanguage);
+            gbThickness.Header = Translator.Translate("Thickness", currentLanguage);
+            gbCategory.Header = Translator.Translate("Category", currentLanguage);
+            expLeft.Header = Translator.Translate("Layer", currentLanguage);
+            expRight.Header = Translator.Translate("Layer", currentLanguage);
 
             try
             {
@@ -681,11 +682,11 @@ namespace GUI.UserControls
             catch { }
             if (vsgMode)
             {
-                btCreateVSG.Content = Language.Translate("DeleteVSG", currentLanguage);
+                btCreateVSG.Content = Translator.Translate("DeleteVSG", currentLanguage);
             }
             else
             {
-                btCreateVSG.Content = Language.Translate("CreateVSG", currentLanguage);
+                btCreateVSG.Content = Translator.Translate("CreateVSG", currentLanguage);
             }
             InitiateFloatDetails(glas);
         }

@@ -220,7 +220,7 @@ namespace GUI.UserControls
             double[] flThicknessList;
 
             // Thicknesses allowed for this mixture come from the controller.
-            flThicknessList = myController.GetGasThicknesses(gas);
+            flThicknessList = myController.GetGasThicknesses(gas).ToArray();
 
             for (int i = 0; i < flThicknessList.Length; i++)
             {
