@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using C1.Silverlight.FlashViewer;
-using C1.Silverlight.FlashViewer.Pdf;
 
 namespace C1.WPF.ReportViewer
 {

@@ -9,8 +9,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using C1.PDF.Parser;
-using C1.WPF.RichTextBox;
 using Size = System.Windows.Size;
 using Clipboard = System.Windows.Clipboard;
 using TextBlock = System.Windows.Controls.TextBlock;
