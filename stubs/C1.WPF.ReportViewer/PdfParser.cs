@@ -113,6 +113,15 @@ namespace C1.WPF.ReportViewer
             {
                 return Encoding.Latin1.GetBytes(((PdfSharp.Pdf.PdfStringObject)item).Value);
             }
+            if (item is PdfSharp.Pdf.PdfRectangle)
+            {
+                PdfSharp.Pdf.PdfRectangle box = (PdfSharp.Pdf.PdfRectangle)item;
+                return new[] { box.X1, box.Y1, box.X2, box.Y2 }.Select(v => (object)v.ToString("R", CultureInfo.InvariantCulture)).ToList();
+            }
+            if (item is PdfSharp.Pdf.PdfBoolean)
+            {
+                return ((PdfSharp.Pdf.PdfBoolean)item).Value ? "true" : "false";
+            }
             if (item is PdfSharp.Pdf.PdfReal)
             {
                 return ((PdfSharp.Pdf.PdfReal)item).Value.ToString("R", CultureInfo.InvariantCulture);
@@ -121,7 +130,7 @@ namespace C1.WPF.ReportViewer
             {
                 return null;
             }
-            // Names keep their slash; integers and booleans are written as in the file.
+            // Names keep their slash; integers are written as in the file.
             return item.ToString();
         }
 
