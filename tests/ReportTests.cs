@@ -20,14 +20,18 @@ namespace Torbedex.GlassConfigurator.Tests
     {
         private static readonly string Templates = Path.Combine(AppContext.BaseDirectory, "Report");
 
-        // Double glazing with a coating on face 3, calculated to EN 410.
-        private static INormEN410Result Calculated(out ControllerGUI c)
+        // Double glazing with a coating on face 3, calculated to EN 410 (1) or GOST (2) as the
+        // settings' location gives it.
+        private static INormResult Calculated(int iso, string location, out ControllerGUI c)
         {
             c = Shipped.Controller();
+            c.CurrentIso = iso;
+            c.CurrentLocation = location;
+            GUI.Properties.Settings.Default.Location = location;
             c.AddFloat();
             c.AddFloat();
             c.AddLayer((Float)c.GetConfigurationList()[2], FloatSite.Left);
-            return (INormEN410Result)c.CalculateKeyValues(null);
+            return c.CalculateKeyValues(null);
         }
 
         // MainWindow's report-data steps, in the order that the report's background workers run them.
@@ -49,7 +53,7 @@ namespace Torbedex.GlassConfigurator.Tests
         public void ReportDataIsFilledFromTheCalculation()
         {
             ControllerGUI c;
-            INormEN410Result result = Calculated(out c);
+            INormEN410Result result = (INormEN410Result)Calculated(1, "Berlin", out c);
             string dir = WriteReportData(c, result);
 
             XElement values = XDocument.Load(Path.Combine(dir, "ReportSourceStaticData.xml")).Root.Element("values");
@@ -74,10 +78,26 @@ namespace Torbedex.GlassConfigurator.Tests
         }
 
         [Fact]
+        public void GostReportDataTakesTheDesignCaseOfTheLocation()
+        {
+            ControllerGUI c;
+            INormGostResult result = (INormGostResult)Calculated(2, "Moskau", out c);
+            XElement values = XDocument.Load(Path.Combine(WriteReportData(c, result), "ReportSourceStaticData.xml")).Root.Element("values");
+
+            // Moscow's winter makes the design U value differ from the measured one, so the
+            // English report gives the design values.
+            Assert.True(Math.Abs(result.Ug - result.DesignUg) > 0.001);
+            Assert.Equal(String.Format("{0:F2}", result.DesignRrounded), (string)values.Attribute("rrealvalue"));
+            Assert.Equal(String.Format("{0:F1}", result.DesignUg), (string)values.Attribute("ugvalue"));
+            Assert.Equal(String.Format("{0:F2}", c.GetWindspeed("Moskau")), (string)values.Attribute("windspeed"));
+            Assert.Equal("Moskau", (string)values.Attribute("locationname"));
+        }
+
+        [Fact]
         public void ReportIsRenderedUpToTheLicensedPages()
         {
             ControllerGUI c;
-            INormEN410Result result = Calculated(out c);
+            INormEN410Result result = (INormEN410Result)Calculated(1, "Berlin", out c);
             string dir = WriteReportData(c, result);
 
             // What EditReportXML puts in beside the pictures that WPF draws, which the blank logo
