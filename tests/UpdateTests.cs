@@ -49,6 +49,19 @@ namespace Torbedex.GlassConfigurator.Tests
             services.AddSingleton<IAnonymousPasswordValidator, NoValidation>();
             provider = services.BuildServiceProvider();
             provider.GetRequiredService<IFtpServerHost>().StartAsync(CancellationToken.None).Wait();
+            // The server listens a moment after it has started.
+            for (int tries = 0; ; tries++)
+            {
+                try
+                {
+                    using (new TcpClient("localhost", port)) { }
+                    break;
+                }
+                catch (SocketException) when (tries < 50)
+                {
+                    Thread.Sleep(100);
+                }
+            }
         }
 
         public void Dispose()
