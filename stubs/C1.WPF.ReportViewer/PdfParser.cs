@@ -42,6 +42,12 @@ namespace C1.WPF.ReportViewer
         public event EventHandler<NavigateLinkEventArgs> NavigateLink;
         public event EventHandler<TextBlockAddedEventArgs> TextBlockAdded;
 
+        static PdfParser()
+        {
+            // PdfEncoding asks for the Mac Roman code page, which .NET serves through this provider.
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         public PdfParser()
         {
             Pages = new List<PdfPage>();
