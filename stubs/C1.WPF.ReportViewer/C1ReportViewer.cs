@@ -123,13 +123,7 @@ namespace C1.WPF.ReportViewer
                 string old = findText;
                 findText = value ?? "";
                 int oldCount = findCount;
-                findCount = 0;
-                string text = findText == "" || source == null ? "" : source.Text;
-                for (int i = text == "" ? -1 : text.IndexOf(findText, StringComparison.CurrentCultureIgnoreCase); i >= 0;
-                    i = text.IndexOf(findText, i + findText.Length, StringComparison.CurrentCultureIgnoreCase))
-                {
-                    findCount++;
-                }
+                findCount = findText == "" || source == null ? 0 : CountMatches(source.Text, int.MaxValue);
                 Raise(FindTextChanged, old, findText);
                 Raise(FindCountChanged, oldCount, findCount);
                 SetFindNumber(0);
@@ -156,12 +150,21 @@ namespace C1.WPF.ReportViewer
                 index = text.IndexOf(findText, StringComparison.CurrentCultureIgnoreCase);
             }
             source.Select(index, findText.Length);
-            int number = 0;
-            for (int i = 0; i <= index; i = text.IndexOf(findText, i, StringComparison.CurrentCultureIgnoreCase) + 1)
+            SetFindNumber(CountMatches(text, index + 1));
+        }
+
+        /// <summary>
+        /// The matches of FindText that start before end, taken one after another without overlap.
+        /// </summary>
+        private int CountMatches(string text, int end)
+        {
+            int count = 0;
+            for (int i = text.IndexOf(findText, StringComparison.CurrentCultureIgnoreCase); i >= 0 && i < end;
+                i = text.IndexOf(findText, i + findText.Length, StringComparison.CurrentCultureIgnoreCase))
             {
-                number++;
+                count++;
             }
-            SetFindNumber(number);
+            return count;
         }
 
         private void SetFindNumber(int value)

@@ -165,25 +165,24 @@ namespace C1.WPF.ReportViewer
     }
 
     /// <summary>
-    /// Prints the pages of a PDF, each scaled onto the printer's page.
+    /// Prints the pages of a PDF like 002's HtmlPaginator, each scaled onto the printer's page.
     /// </summary>
-    internal class PdfPaginator : DocumentPaginator
+    internal class PdfPaginator : HtmlPaginator
     {
         private readonly PdfPagesList pages;
 
-        public PdfPaginator(PdfParser parser)
+        public PdfPaginator(PdfParser parser) : this(new PdfPagesList(parser))
         {
-            pages = new PdfPagesList(parser);
+        }
+
+        private PdfPaginator(PdfPagesList pages) : base(pages, default(Size))
+        {
+            this.pages = pages;
         }
 
         public override DocumentPage GetPage(int pageNumber)
         {
             return new DocumentPage(new PrintPageVisual(pages[pageNumber], PageSize));
         }
-
-        public override bool IsPageCountValid { get { return true; } }
-        public override int PageCount { get { return pages.Count; } }
-        public override Size PageSize { get; set; }
-        public override IDocumentPaginatorSource Source { get { return null; } }
     }
 }
