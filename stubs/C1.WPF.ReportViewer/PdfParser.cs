@@ -270,12 +270,7 @@ namespace C1.WPF.ReportViewer
                     }
                     return list;
                 case "<<":
-                    Dictionary<string, object> dictionary = new Dictionary<string, object>();
-                    for (object key = GetObject(br); key != null && !">>".Equals(key); key = GetObject(br))
-                    {
-                        dictionary[key.ToString()] = GetObject(br);
-                    }
-                    return dictionary;
+                    return ReadDictionary(br, ">>");
                 case "(":
                     StringBuilder literal = new StringBuilder();
                     for (int depth = 1, c = br.BaseStream.ReadByte(); c != -1; c = br.BaseStream.ReadByte())
@@ -313,6 +308,19 @@ namespace C1.WPF.ReportViewer
                 default:
                     return token;
             }
+        }
+
+        /// <summary>
+        /// Keys and values up to the given token: ">>" in a dictionary, "ID" in an inline image.
+        /// </summary>
+        internal Dictionary<string, object> ReadDictionary(BinaryReader br, string end)
+        {
+            Dictionary<string, object> dictionary = new Dictionary<string, object>();
+            for (object key = GetObject(br); key != null && !end.Equals(key); key = GetObject(br))
+            {
+                dictionary[key.ToString()] = GetObject(br);
+            }
+            return dictionary;
         }
 
         /// <summary>
@@ -464,11 +472,7 @@ namespace C1.WPF.ReportViewer
         /// </summary>
         public PdfObject ReadInlineImage(BinaryReader br)
         {
-            Dictionary<string, object> dictionary = new Dictionary<string, object>();
-            for (object key = Parser.GetObject(br); key != null && !"ID".Equals(key); key = Parser.GetObject(br))
-            {
-                dictionary[key.ToString()] = Parser.GetObject(br);
-            }
+            Dictionary<string, object> dictionary = Parser.ReadDictionary(br, "ID");
             br.ReadByte();
             Stream s = br.BaseStream;
             long start = s.Position;
