@@ -865,7 +865,7 @@ namespace GUI
             try
             {
                 if (withExcelExport)
-                    Process.Start(lastExcelFile);
+                    Process.Start(new ProcessStartInfo(lastExcelFile) { UseShellExecute = true });
             }
             catch { }
             UpdateLanguage();
