@@ -140,7 +140,7 @@ namespace Torbedex.GlassConfigurator.Tests
         [Fact]
         public void GostKeyValuesUseTheLocationsWinter()
         {
-            ControllerGUI c = LaminatedLowEStack(2, "Moskau");
+            ControllerGUI c = LaminatedLowEStack(2, "Москва");
             INormGostResult result = (INormGostResult)c.CalculateKeyValues(null);
             // GOST: he and hi 23, Qi 8; the design case takes the wind (10 + 4.1 x 5 m/s) and
             // the winter temperature (-28 °C outside a 20 °C room), with Tm = 269.15 K.

@@ -81,7 +81,7 @@ namespace Torbedex.GlassConfigurator.Tests
         public void GostReportDataTakesTheDesignCaseOfTheLocation()
         {
             ControllerGUI c;
-            INormGostResult result = (INormGostResult)Calculated(2, "Moskau", out c);
+            INormGostResult result = (INormGostResult)Calculated(2, "Москва", out c);
             XElement values = XDocument.Load(Path.Combine(WriteReportData(c, result), "ReportSourceStaticData.xml")).Root.Element("values");
 
             // Moscow's winter makes the design U value differ from the measured one, so the
@@ -89,8 +89,8 @@ namespace Torbedex.GlassConfigurator.Tests
             Assert.True(Math.Abs(result.Ug - result.DesignUg) > 0.001);
             Assert.Equal(String.Format("{0:F2}", result.DesignRrounded), (string)values.Attribute("rrealvalue"));
             Assert.Equal(String.Format("{0:F1}", result.DesignUg), (string)values.Attribute("ugvalue"));
-            Assert.Equal(String.Format("{0:F2}", c.GetWindspeed("Moskau")), (string)values.Attribute("windspeed"));
-            Assert.Equal("Moskau", (string)values.Attribute("locationname"));
+            Assert.Equal(String.Format("{0:F2}", c.GetWindspeed("Москва")), (string)values.Attribute("windspeed"));
+            Assert.Equal("Москва", (string)values.Attribute("locationname"));
         }
 
         [Fact]

@@ -70,17 +70,17 @@ namespace Torbedex.GlassConfigurator.Tests
             Assert.Equal("localhost:2121", server.FTPname);
             Assert.Equal("anonymous", server.FTPuser);
 
-            Assert.Equal(new[] { "Berlin", "Moskau" }, c.GetLocations());
+            Assert.Equal(new[] { "Berlin", "Москва" }, c.GetLocations());
             // The locations come with the GOST reference values.
-            Assert.Equal("", c.GetWindspeed("Moskau"));
+            Assert.Equal("", c.GetWindspeed("Москва"));
             c.CurrentIso = 2;
             c.ResetConfiguration();
-            Assert.Equal("5", c.GetWindspeed("Moskau"));
-            Assert.Equal("48", c.GetTemperatureDifference("Moskau"));
+            Assert.Equal("5", c.GetWindspeed("Москва"));
+            Assert.Equal("48", c.GetTemperatureDifference("Москва"));
             Assert.Equal("", c.GetWindspeed("Nowhere"));
-            c.CurrentLocation = "Moskau";
+            c.CurrentLocation = "Москва";
             c.Slope = 45;
-            Assert.Equal("Moskau", c.CurrentLocation);
+            Assert.Equal("Москва", c.CurrentLocation);
             Assert.Equal(45, c.Slope);
         }
 
@@ -95,6 +95,39 @@ namespace Torbedex.GlassConfigurator.Tests
             Assert.Equal("translation not found", Language.Translate("NoSuchPhrase", "English"));
             Assert.Equal("translation not found", Language.Translate("Calculate", "Klingon"));
             Assert.Equal(new[] { "Europe", "Russia" }, Language.GetRegions());
+        }
+
+        // The languages the settings dialog offers, by their keys.
+        private static readonly string[] Languages = { "Czech", "Dutch", "English", "French", "German", "Hungarian", "Italian", "Polish", "Romanian", "Russian", "Spanish", "Swedish", "Turkish" };
+
+        [Fact]
+        public void ShippedCategoriesRoundTripThroughTheDictionary()
+        {
+            ControllerGUI c = Shipped.Controller();
+            c.SetAdditionalManufacturers("4");
+            foreach (string language in Languages)
+            {
+                // As FloatDetails and FilmDetails fill the category box and read the choice back.
+                foreach (string manufacturer in c.GetFloatManufacturers())
+                    foreach (string category in c.GetFloatCategories(manufacturer))
+                        Assert.NotEmpty(c.GetFloatProducts(manufacturer, Language.ReTranslate(language, Language.Translate("Substrate_" + category, language)).Replace("Substrate_", "")));
+                foreach (string manufacturer in c.GetFilmManufacturers())
+                    foreach (string category in c.GetFilmCategories(manufacturer))
+                        Assert.NotEmpty(c.GetFilmProducts(manufacturer, Language.ReTranslate(language, Language.Translate("Film_" + category, language)).Replace("Film_", "")));
+            }
+        }
+
+        [Fact]
+        public void AnAddedLanguageIsShownAndChosenByItsName()
+        {
+            ControllerGUI c = Shipped.Controller();
+            c.SetCurrentLanguage("Russian");
+            Assert.Equal("Рассчитать", Language.Translate("Calculate", "Russian"));
+            // The settings dialog lists the languages by their shown names and saves the key.
+            string[] shown = Languages.Select(l => Language.Translate(l, "Russian")).ToArray();
+            Assert.Equal(Languages.Length, shown.Distinct().Count());
+            Assert.Equal("Русский", Language.Translate("Russian", "Russian"));
+            Assert.Equal(Languages, shown.Select(s => Language.ReTranslate("Russian", s)));
         }
     }
 }
