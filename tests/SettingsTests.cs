@@ -110,10 +110,10 @@ namespace Torbedex.GlassConfigurator.Tests
                 // As FloatDetails and FilmDetails fill the category box and read the choice back.
                 foreach (string manufacturer in c.GetFloatManufacturers())
                     foreach (string category in c.GetFloatCategories(manufacturer))
-                        Assert.NotEmpty(c.GetFloatProducts(manufacturer, Language.ReTranslate(language, Language.Translate("Substrate_" + category, language)).Replace("Substrate_", "")));
+                        Assert.Equal(category, Language.ReTranslate(language, Language.Translate("Substrate_" + category, language)).Replace("Substrate_", ""));
                 foreach (string manufacturer in c.GetFilmManufacturers())
                     foreach (string category in c.GetFilmCategories(manufacturer))
-                        Assert.NotEmpty(c.GetFilmProducts(manufacturer, Language.ReTranslate(language, Language.Translate("Film_" + category, language)).Replace("Film_", "")));
+                        Assert.Equal(category, Language.ReTranslate(language, Language.Translate("Film_" + category, language)).Replace("Film_", ""));
             }
         }
 
