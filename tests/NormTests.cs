@@ -135,6 +135,58 @@ namespace Torbedex.GlassConfigurator.Tests
             Assert.Equal(result.TauE + result.qi, result.g, 1);
             Assert.InRange(result.qi, 0.1, result.AlphaE);
             Assert.Equal(221, result.SpectralValueList.Count);
+            // The exported inside reflectance is the room-side spectrum that RhoVin weighs.
+            Assert.Equal(result.RhoVin, 100 * Weighted(result.SpectralValues.ToDictionary(v => v.Key, v => v.Value.RhoIn), Table("select Lambda, D from v_a_EN410_D_Lambda")), 1);
+        }
+
+        // A laminate coated on face 2 and on face 4, alone or in a stack.
+        private static void AddLaminateWithInnerAndOuterCoating(ControllerGUI c)
+        {
+            c.AddFloat();
+            Float first = (Float)c.GetConfigurationList()[c.GetConfigurationList().Count - 1];
+            c.AddFilm(first.Position + 1);
+            c.AddFloat(first.Clone(), first.Position + 2);
+            c.UpdateLayerProduct(first, FloatSite.Right, c.GetLayerProducts("Torbedex", "Solar")[0]);
+            c.UpdateLayerProduct((Float)c.GetConfigurationList()[first.Position + 2], FloatSite.Right, c.GetLayerProducts("Torbedex", "Low-E")[0]);
+        }
+
+        [Fact]
+        public void ALaminateWithInnerCoatingBehindACoatedPaneKeepsEachPanesSpectrum()
+        {
+            ControllerGUI c = Shipped.Controller();
+            c.AddFloat();
+            c.UpdateLayerProduct((Float)c.GetConfigurationList()[0], FloatSite.Right, c.GetLayerProducts("Torbedex", "Low-E")[0]);
+            Dictionary<int, TauRhoInRhoOut> pane = c.CalculateKeyValues(null).SpectralValues;
+
+            c = Shipped.Controller();
+            AddLaminateWithInnerAndOuterCoating(c);
+            Dictionary<int, TauRhoInRhoOut> laminate = c.CalculateKeyValues(null).SpectralValues;
+
+            c = Shipped.Controller();
+            c.AddFloat();
+            c.UpdateLayerProduct((Float)c.GetConfigurationList()[0], FloatSite.Right, c.GetLayerProducts("Torbedex", "Low-E")[0]);
+            AddLaminateWithInnerAndOuterCoating(c);
+            Assert.Equal("Float,GasMixture,Float,Film,Float", string.Join(",", c.GetConfigurationList().Select(e => e.GetType().Name)));
+            Dictionary<int, TauRhoInRhoOut> stack = c.CalculateKeyValues(null).SpectralValues;
+
+            foreach (int lambda in new[] { 400, 550, 1000 })
+            {
+                double tau = pane[lambda].Tau * laminate[lambda].Tau / (1 - pane[lambda].RhoIn * laminate[lambda].RhoOut);
+                Assert.Equal(tau, stack[lambda].Tau, 6);
+            }
+        }
+
+        [Fact]
+        public void SoundReductionFallsBackToTheReversedStack()
+        {
+            // With no reverse keys stored, a 6/16/4 stack is found only through its reversed key.
+            ControllerGUI c = Shipped.Controller();
+            c.SetDatabaseLocation(Shipped.DatabaseCopy("update v_GlasConfiguration set GlasConfigurationReverseKey = ''"));
+            c.AddFloat();
+            c.AddFloat();
+            c.UpdateFloatThickness((Float)c.GetConfigurationList()[2], 6);
+            Assert.Equal(35, c.GetRwFromConfiguration().Rw);
+            Shipped.Controller();
         }
 
         [Fact]

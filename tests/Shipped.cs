@@ -1,4 +1,5 @@
 using System;
+using System.Data.SQLite;
 using System.IO;
 using Torbedex.GlassConfigurator.CalculationCore;
 using Torbedex.GlassConfigurator.Controller;
@@ -32,6 +33,19 @@ namespace Torbedex.GlassConfigurator.Tests
             controller.CurrentLocation = "Berlin";
             controller.Slope = 90;
             return controller;
+        }
+
+        /// <summary>A copy of the shipped database with the statements run on it.</summary>
+        public static string DatabaseCopy(string sql)
+        {
+            string copy = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".db");
+            File.Copy(Database, copy);
+            using (SQLiteConnection con = new SQLiteConnection("Data Source=" + copy))
+            {
+                con.Open();
+                new SQLiteCommand(sql, con).ExecuteNonQuery();
+            }
+            return copy;
         }
     }
 }

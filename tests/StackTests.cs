@@ -82,5 +82,28 @@ namespace Torbedex.GlassConfigurator.Tests
             c.UpdateFloatProduct(0, green);
             Assert.Empty(c.GetAllowedLayersForSubstrate((Float)c.GetConfigurationList()[0], FloatSite.Right));
         }
+
+        [Fact]
+        public void ElementsAreReplacedAndInsertedWhereTheyStand()
+        {
+            ControllerGUI c = Shipped.Controller();
+            c.AddFloat();
+            c.AddFloat();
+            Float outer = (Float)c.GetConfigurationList()[0];
+            c.AddFilm(outer.Position + 1);
+            c.AddFloat(outer.Clone(), outer.Position + 2);
+
+            // A pane put in after another pane gets its gap in front of it, not at the end.
+            c.AddFloat(outer.Clone(), 3);
+            Assert.Equal("Float,Film,Float,GasMixture,Float,GasMixture,Float", Kinds(c));
+
+            Film film = (Film)c.GetConfigurationList()[1];
+            Film acoustic = c.GetFilmProducts("Torbedex", "PVB").First(f => f.ProductName != film.ProductName);
+            c.UpdateFilmProduct(film, acoustic);
+            Assert.Same(acoustic, c.GetConfigurationList()[1]);
+
+            c.UpdateFloatManufacturer((Float)c.GetConfigurationList()[6], "Vitrum");
+            Assert.Equal("Vitrum", ((Float)c.GetConfigurationList()[6]).ManufacturerName);
+        }
     }
 }

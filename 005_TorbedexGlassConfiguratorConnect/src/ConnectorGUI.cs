@@ -286,7 +286,7 @@ namespace Torbedex.GlassConfigurator.Connector
                     QuavoTix.Measurement CurrentMeasurement = new Measurement(Convert.ToInt32(dr[0]));
                     foreach (DataRow sr in myCon.GetDataTableFromQuery("select distinct SubstrateManufacturerName, SubstrateName, Epsilon_n from v_LayerMeasurement where ManufacturerName = '" + EncryptString(choosedLayer.ManufacturerName) + "' and LayerName = '" + EncryptString(choosedLayer.ProductName) + "' and substratewidth = '" + dr[0].ToString().Replace(",", ".") + "'").Rows)
                     {
-                        foreach (DataRow mr in myCon.GetDataTableFromQuery("select Lambda, Tau, Rho, Rho_ from v_LayerMeasurement where ManufacturerName = '" + EncryptString(choosedLayer.ManufacturerName) + "' and LayerName = '" + EncryptString(choosedLayer.ProductName) + "' and SubstrateManufacturerName = '" + sr["SubstrateManufacturerName"] + "' and SubstrateName = '" + sr["SubstrateName"] + "'").Rows)
+                        foreach (DataRow mr in myCon.GetDataTableFromQuery("select Lambda, Tau, Rho, Rho_ from v_LayerMeasurement where ManufacturerName = '" + EncryptString(choosedLayer.ManufacturerName) + "' and LayerName = '" + EncryptString(choosedLayer.ProductName) + "' and SubstrateManufacturerName = '" + sr["SubstrateManufacturerName"] + "' and SubstrateName = '" + sr["SubstrateName"] + "' and substratewidth = '" + dr[0].ToString().Replace(",", ".") + "'").Rows)
                         {
                             QuavoTix.MeasurementItem CurrentMeasurementItem = new MeasurementItem(Convert.ToInt32(mr["Lambda"]), Convert.ToDouble(mr["Tau"]), Convert.ToDouble(mr["Rho"]), Convert.ToDouble(mr["Rho_"]));
                             CurrentMeasurement.MeasurementItems.Add(CurrentMeasurementItem);
@@ -392,7 +392,7 @@ namespace Torbedex.GlassConfigurator.Connector
             try
             {
                 object result = myCon.GetDataTableFromQuery("select [" + EscapeSqlIdentifier(Language) + "] from Dictionary where Phrase = '" + EscapeSqlLiteral(Phrase) + "'").Rows[0][0];
-                if (result != null)
+                if (result != null && result != DBNull.Value)
                 {
                     return result.ToString();
                 }
@@ -436,9 +436,15 @@ namespace Torbedex.GlassConfigurator.Connector
             string previousLocation = myCon.LocalDatabaseLocation;
             myCon.LocalDatabaseLocation = filename;
 
-            long creationDate = Convert.ToInt64(myCon.GetDataTableFromQuery("select settingvalue from v_a_Setting where settingname = 'CreationTime'").Rows[0][0].ToString());
-
-            myCon.LocalDatabaseLocation = previousLocation;
+            long creationDate;
+            try
+            {
+                creationDate = Convert.ToInt64(myCon.GetDataTableFromQuery("select settingvalue from v_a_Setting where settingname = 'CreationTime'").Rows[0][0].ToString());
+            }
+            finally
+            {
+                myCon.LocalDatabaseLocation = previousLocation;
+            }
 
             return creationDate;
         }

@@ -20,9 +20,10 @@ namespace Torbedex.GlassConfigurator.Connector
         public string LocalDatabaseLocation
         {
             get { return localDatabaseLocation; }
-            // Each assignment makes a new, unopened connection from the path, for example
-            // C:\db\glass.db gives "Data Source=C:\db\glass.db".
-            set { localDatabaseLocation = value; connection = new SQLiteConnection("Data Source=" + localDatabaseLocation); }
+            // Each assignment closes the old connection and makes a new, unopened one from the
+            // path, for example C:\db\glass.db gives "Data Source=C:\db\glass.db;FailIfMissing=True",
+            // so that a missing file is not created empty.
+            set { if (connection != null) connection.Dispose(); localDatabaseLocation = value; connection = new SQLiteConnection("Data Source=" + localDatabaseLocation + ";FailIfMissing=True"); }
         }
 
         /// <summary>
@@ -53,10 +54,12 @@ namespace Torbedex.GlassConfigurator.Connector
         {
             try
             {
-                // Opening the file is the actual check, and the connection is closed afterwards
-                // whether or not it was already open.
+                // Opening the file and reading its schema is the actual check, and the connection
+                // is closed afterwards whether or not it was already open.
                 if (connection.State != System.Data.ConnectionState.Open)
                     connection.Open();
+                using (SQLiteCommand command = new SQLiteCommand("select count(*) from sqlite_master", connection))
+                    command.ExecuteScalar();
                 connection.Close();
                 return true;
             }
@@ -77,15 +80,18 @@ namespace Torbedex.GlassConfigurator.Connector
         {
             if (connection.State != System.Data.ConnectionState.Open)
                 connection.Open();
-            SQLiteCommand command = new SQLiteCommand(connection);
-            command.CommandText = query;
-            SQLiteDataReader reader = command.ExecuteReader();
-            DataTable tbl = new DataTable();
-            // Load reads every row, so the reader can be closed before returning, while the
-            // connection stays open.
-            tbl.Load(reader);
-            reader.Close();
-            return tbl;
+            using (SQLiteCommand command = new SQLiteCommand(connection))
+            {
+                command.CommandText = query;
+                using (SQLiteDataReader reader = command.ExecuteReader())
+                {
+                    DataTable tbl = new DataTable();
+                    // Load reads every row, so the reader can be closed before returning, while the
+                    // connection stays open.
+                    tbl.Load(reader);
+                    return tbl;
+                }
+            }
         }
 
         /// <summary>
@@ -96,11 +102,19 @@ namespace Torbedex.GlassConfigurator.Connector
         {
             if (connection.State != System.Data.ConnectionState.Open)
                 connection.Open();
-            SQLiteCommand command = new SQLiteCommand(connection);
-            command.CommandText = query;
-            int rows = command.ExecuteNonQuery();
-            connection.Close();
-            return rows;
+            using (SQLiteCommand command = new SQLiteCommand(connection))
+            {
+                try
+                {
+                    command.CommandText = query;
+                    int rows = command.ExecuteNonQuery();
+                    return rows;
+                }
+                finally
+                {
+                    connection.Close();
+                }
+            }
         }
     }
 }

@@ -20,6 +20,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
 
         private bool mIsInnenLami = false;
         private Layer mVsgInnenLami = new Layer();
+        private Float mVsgInnenLamiFloat = null; // the laminate that mVsgInnenLami belongs to
         #endregion
 
         #region INorm Member
@@ -241,7 +242,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
 
                     calculateSC();
 
-                    exportSpectralValues(tau, rho1, rho_1);
+                    exportSpectralValues(tau, rho1, rhoInFloat12);
                     break;
                 case 3:
                     Dictionary<int, double> tau_;
@@ -355,7 +356,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
 
                     calculateSC();
 
-                    exportSpectralValues(tau_, rho1_, rho_1_);
+                    exportSpectralValues(tau_, rho1_, rhoInFloat31_);
                     break;
             }
 
@@ -402,6 +403,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             this.mVSGs.Clear();
             this.mIsInnenLami = false;
             this.mVsgInnenLami = new Layer();
+            this.mVsgInnenLamiFloat = null;
 
             return mResult;
         }
@@ -464,12 +466,18 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             Dictionary<string, List<string>> coverSheetData = buildGlazingDescription();
 
             ExcelWriter writer = new ExcelWriter(excelFileName);             
-            writer.writeCoverSheet(coverSheetData, projectName, userName, companyName);            
-            writer.writeToWorksheet(data1, "300-2500nm, 10nm steps");
-            writer.writeToWorksheet(data2, "300-2500nm, steps acc. to EN410");
+            try
+            {
+                writer.writeCoverSheet(coverSheetData, projectName, userName, companyName);
+                writer.writeToWorksheet(data1, "300-2500nm, 10nm steps");
+                writer.writeToWorksheet(data2, "300-2500nm, steps acc. to EN410");
 
-            writer.save();
-            writer.close();            
+                writer.save();
+            }
+            finally
+            {
+                writer.close();
+            }
         }
 
         /// <summary>
@@ -587,7 +595,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             Measurement thicknessMeasurement = null;
             Measurement floatMeasurement = null;
 
-            if (!mIsInnenLami)
+            if (!mIsInnenLami || substrate != mVsgInnenLamiFloat)
             {
                 if (substrate.LeftLayer != null && substrate.RightLayer == null)
                 {
@@ -724,10 +732,9 @@ namespace Torbedex.GlassConfigurator.CalculationCore
                 // Faces 1–4 of the laminate: 1 and 4 are the outer faces of this pane, 2 and 3 the
                 // inner faces of the stored glasses.
                 bool helper1 = substrate.LeftLayer != null;     // f1 exists
-                // Reads the laminate stored under key 0 of mVSGs, so this branch expects the
-                // laminated pane at the first configuration position.
-                bool helper2 = ((Float)mVSGs[0][0]).RightLayer != null; // f2 exists
-                bool helper3 = ((Float)mVSGs[0][2]).LeftLayer != null; // f3 exists
+                // Reads the laminate stored under this pane's position in mVSGs.
+                bool helper2 = ((Float)mVSGs[substrate.Position][0]).RightLayer != null; // f2 exists
+                bool helper3 = ((Float)mVSGs[substrate.Position][2]).LeftLayer != null; // f3 exists
                 bool helper4 = substrate.RightLayer != null;    // f4 exists
 
                 // At most one outer face is coated. That one coating is combined with the
@@ -1220,6 +1227,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             if (calcWithoutCoating != null)
             {
                 mIsInnenLami = true;
+                mVsgInnenLamiFloat = resultVsgElement;
                 mVsgInnenLami.ManufacturerName = manufacturer;
                 mVsgInnenLami.ProductName = "svgDummyLayer";
                 mVsgInnenLami.Category = category;
@@ -3569,11 +3577,11 @@ namespace Torbedex.GlassConfigurator.CalculationCore
                 }
                 if (k <= nextLambda && k >= currentLambda)
                 {
-                    // The grid point coincides with the next source key. It takes the current
-                    // key's value and advances one step.
+                    // The grid point coincides with the next source key. It takes that key's value
+                    // and advances one step.
                     if (k >= nextLambda)
                     {
-                        normalizedLambda[k] = sourceData[currentLambda];
+                        normalizedLambda[k] = sourceData[nextLambda];
                         k += increment;
                     }
                     else

@@ -87,7 +87,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
                     // Adding is done only when the count falls short, so the first sheets written
                     // reuse the defaults instead of adding empty ones that save would later have
                     // to delete.
-                    mExcelWorkbook.Worksheets.Add(Missing.Value, Missing.Value, Missing.Value, Missing.Value);
+                    mExcelWorkbook.Worksheets.Add(Missing.Value, mExcelWorkbook.Worksheets[mExcelWorkbook.Worksheets.Count], Missing.Value, Missing.Value);
                 }
 
                 catch (Exception e)
@@ -276,7 +276,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             {
                 try
                 {
-                    mExcelWorkbook.Worksheets.Add(Missing.Value, Missing.Value, Missing.Value, Missing.Value);
+                    mExcelWorkbook.Worksheets.Add(Missing.Value, mExcelWorkbook.Worksheets[mExcelWorkbook.Worksheets.Count], Missing.Value, Missing.Value);
                 }
 
                 catch (Exception e)

@@ -499,10 +499,9 @@ namespace Torbedex.GlassConfigurator.Controller
                     // A gas catalogue with fewer than five entries throws on indexing during the
                     // name check.
                     newGasM = new GasMixture(availableGases[0], 10, availableGases[1], 90, availableGases[3], 0, availableGases[2], 0, availableGases[4], 0);
-                    // The gap is appended to the end of the list. In the call from
-                    // AddFloat(Float), Position equals the old Count, so the gap lands exactly at
-                    // that index.
-                    configuration.Add(newGasM);
+                    // The gap goes in at Position, before the new pane. In the call from
+                    // AddFloat(Float), Position equals the old Count, so it lands at the end.
+                    configuration.Insert(Position, newGasM);
                 }
                 else
                 {
@@ -559,7 +558,7 @@ namespace Torbedex.GlassConfigurator.Controller
         public void UpdateFloatManufacturer(Float glas, string manufacturerName)
         {
             //neue scheibe erzeugen, mit dem neuen hersteller.
-            glas = GetFloatProducts(manufacturerName, GetFloatCategories(manufacturerName)[0])[0];
+            UpdateFloatProduct(glas.Position, GetFloatProducts(manufacturerName, GetFloatCategories(manufacturerName)[0])[0]);
         }
 
         /// <summary>
@@ -655,7 +654,19 @@ namespace Torbedex.GlassConfigurator.Controller
         /// <param name="manufacturerName"></param>
         public void UpdateLayerManufacturer(Layer layer, string manufacturerName)
         {
-            layer = GetLayerProducts(manufacturerName, GetLayerCategories(manufacturerName)[0])[0];
+            Layer newLayer = GetLayerProducts(manufacturerName, GetLayerCategories(manufacturerName)[0])[0];
+            // The coating is replaced on whichever pane of the configuration carries it.
+            foreach (IConfigurationElement element in configuration)
+            {
+                if (element.GetType() == typeof(Float) && ((Float)element).LeftLayer == layer)
+                {
+                    ((Float)element).LeftLayer = newLayer;
+                }
+                if (element.GetType() == typeof(Float) && ((Float)element).RightLayer == layer)
+                {
+                    ((Float)element).RightLayer = newLayer;
+                }
+            }
         }
 
         /// <summary>
@@ -1392,12 +1403,12 @@ namespace Torbedex.GlassConfigurator.Controller
         /// <param name="manufacturerName"></param>
         public void UpdateFilmManufacturer(Film film, string manufacturerName)
         {
-            film = GetFilmProducts(manufacturerName, GetFilmCategories(manufacturerName)[0])[0];
+            UpdateFilmProduct(film.Position, GetFilmProducts(manufacturerName, GetFilmCategories(manufacturerName)[0])[0]);
         }
 
         public void UpdateFilmProduct(Film film, Film newFilm)
         {
-            film = newFilm;
+            UpdateFilmProduct(film.Position, newFilm);
         }
 
         public void UpdateFilmProduct(int Position, Film newFilm)
@@ -1845,10 +1856,10 @@ namespace Torbedex.GlassConfigurator.Controller
 
         private string calculateHashFromConfigurationReverse()
         {
-            // Walks from the last element to the first using the same slot rules. The neighbour
-            // tests still use list indices i + 1 and i - 1, so the skips follow list neighbours,
-            // not walking direction. For example, [4 mm pane, 16 mm gap, 4 mm pane] gives
-            // "4-16-90-0-0-4" plus fourteen dashes.
+            // Walks from the last element to the first using the same slot rules, with the
+            // neighbours taken in walking direction, so the key is the forward key of the reversed
+            // stack. For example, [6 mm pane, 16 mm gap, 4 mm pane] gives "4----16-90-0-0-6" plus
+            // eleven dashes.
             object[] values = new object[20];
 
 
@@ -1863,7 +1874,7 @@ namespace Torbedex.GlassConfigurator.Controller
                     counter++;
                     try
                     {
-                        if (configuration[i + 1].GetType() == typeof(GasMixture) && configuration[i - 1].GetType() != typeof(Film))
+                        if (configuration[i - 1].GetType() == typeof(GasMixture) && configuration[i + 1].GetType() != typeof(Film))
                         {
                             counter++;
                             counter++;
@@ -1873,7 +1884,7 @@ namespace Torbedex.GlassConfigurator.Controller
                     catch { }
                     try
                     {
-                        if (configuration[i + 1].GetType() == typeof(GasMixture) && i == 0)
+                        if (configuration[i - 1].GetType() == typeof(GasMixture) && i == configuration.Count - 1)
                         {
                             counter++;
                             counter++;
