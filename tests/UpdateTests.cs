@@ -128,8 +128,7 @@ namespace Torbedex.GlassConfigurator.Tests
             ftp.CheckForNewDocuments();
             Assert.False(ftp.HasDatabaseUpdates);
             Assert.False(ftp.HasUpdates);
-            // MainWindow catches what the application check throws without a server.
-            Assert.ThrowsAny<Exception>(() => ftp.CheckForNewApplicationUpdate());
+            Assert.Equal(0, ftp.CheckForNewApplicationUpdate());
         }
     }
 }

@@ -149,7 +149,7 @@ namespace GUI
                             case "de-DE":
                                 GUI.Properties.Settings.Default.Language = "German";
                                 break;
-                            case "french":
+                            case "fr-FR":
                                 GUI.Properties.Settings.Default.Language = "French";
                                 break;
                             default:
@@ -821,6 +821,8 @@ namespace GUI
         }
         private void bgwReport1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (ReportFailed(e))
+                return;
             CreateReportingChart(calcResult.SpectralValueList);
 
             bgwReport2 = new BackgroundWorker();
@@ -834,8 +836,23 @@ namespace GUI
             CreateReportingReportColorValuesInside(currentLocation + "\\Report\\ReportColorValuesInsideTemplate.xml", currentLocation + "\\Report\\ReportColorValuesInside.xml", calcResult);
             CreateReportingReportColorValuesOutsite(currentLocation + "\\Report\\ReportColorValuesOutsideTemplate.xml", currentLocation + "\\Report\\ReportColorValuesOutside.xml", calcResult);
         }
+        /// <summary>
+        /// A report step that threw ends the run with the error shown, as a failed calculation does.
+        /// </summary>
+        private bool ReportFailed(RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error == null)
+                return false;
+            MessageBox.Show(Translator.Translate("ErrorInCalculation", currentLanguage) + "\n\n" + e.Error.Message);
+            btCalculate.IsEnabled = true;
+            sbiUpdate.Content = "";
+            return true;
+        }
+
         private void bgwReport2_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (ReportFailed(e))
+                return;
             string pdfFile;
 
             if (rbDin410.IsChecked != null && rbDin410.IsChecked == true)
@@ -851,8 +868,13 @@ namespace GUI
             pdfFile = CreateReport();
 
 
-            if (dpConfigurationProperties.Children.Count > 0)
-                ((UserControl)spConfiguration.Children[myController.CurrentActiveConfigurationControlIndex]).BorderBrush = Brushes.Red;
+            // The children hold the coatings too, so the active element is counted without them.
+            int active = 0;
+            foreach (UIElement child in spConfiguration.Children)
+            {
+                if (child.GetType() != typeof(LayerControl) && active++ == myController.CurrentActiveConfigurationControlIndex && dpConfigurationProperties.Children.Count > 0)
+                    ((UserControl)child).BorderBrush = Brushes.Red;
+            }
 
             try
             {

@@ -75,12 +75,11 @@ namespace GUI.Dialogs
             {
                 FlowDocument fd = new FlowDocument();
                 TextRange tr = new TextRange(fd.ContentStart, fd.ContentEnd);
-                FileStream fStream = new FileStream("Eula_enu.rtf", FileMode.Open, FileAccess.Read, FileShare.Read);
-
-                tr.Load(fStream, DataFormats.Rtf);
-                // The stream is closed only on success; if Load throws, the handle is left to the
-                // garbage collector.
-                fStream.Close();
+                using (FileStream fStream = new FileStream("Eula_enu.rtf", FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    // The stream is closed whether or not Load succeeds.
+                    tr.Load(fStream, DataFormats.Rtf);
+                }
 
                 // The document is assigned only after a full load, so a failed load never shows
                 // partial text.

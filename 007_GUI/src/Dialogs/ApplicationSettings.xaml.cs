@@ -74,6 +74,7 @@ namespace GUI.Dialogs
             // click would run twice.
             btCancel.Click += new RoutedEventHandler(btCancel_Click);
             btSaveAndClose.Click += new RoutedEventHandler(btSaveAndClose_Click);
+            tbFileName.Text = Settings.Default.CompanyLogoFullPath;
             // A missing or unreadable logo file must not stop the dialog from opening.
             try
             {
@@ -99,7 +100,6 @@ namespace GUI.Dialogs
             tbFTPpassword.Password = Settings.Default.ftpPassword;
             cbVSGmessage.IsChecked = Settings.Default.HideVSGmessage;
             cbCheckFTP.IsChecked = Settings.Default.CheckUpdates;
-            tbFileName.Text = Settings.Default.CompanyLogoFullPath;
         }
 
         private void btSaveAndClose_Click(object sender, RoutedEventArgs e)
@@ -193,6 +193,7 @@ namespace GUI.Dialogs
             Settings.Default.CompanyLogoFullPath = "";
             Settings.Default.Save();
             imgPreview.Source = null;
+            tbFileName.Text = "";
         }
 
         private void btFilename_Click(object sender, RoutedEventArgs e)
@@ -201,14 +202,22 @@ namespace GUI.Dialogs
             if (ofd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 tbFileName.Text = ofd.FileName;
-                BitmapImage logo = new BitmapImage();
-                logo.BeginInit();
-                logo.UriSource = new Uri(ofd.FileName, UriKind.Absolute);
-                logo.EndInit();
-                imgPreview.Source = logo;
-                // The chosen logo is saved at once, apart from Save and Close.
-                Settings.Default.CompanyLogoFullPath = ofd.FileName;
-                Settings.Default.Save();
+                // A file that is no image is not taken as the logo.
+                try
+                {
+                    BitmapImage logo = new BitmapImage();
+                    logo.BeginInit();
+                    logo.UriSource = new Uri(ofd.FileName, UriKind.Absolute);
+                    logo.EndInit();
+                    imgPreview.Source = logo;
+                    // The chosen logo is saved at once, apart from Save and Close.
+                    Settings.Default.CompanyLogoFullPath = ofd.FileName;
+                    Settings.Default.Save();
+                }
+                catch (Exception)
+                {
+                    tbFileName.Text = Translator.Translate("ImageNotFound", currentLanguage) + ": " + ofd.FileName;
+                }
             }
         }
 

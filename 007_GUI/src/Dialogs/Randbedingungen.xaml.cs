@@ -74,9 +74,12 @@ namespace GUI.Dialogs
 
 		private void btOK_Click(object sender, RoutedEventArgs e)
 		{
-			// Slope items are ints, so this round-trips them through their text.
-			GUI.Properties.Settings.Default.Slope = Convert.ToInt32(cbSlope.SelectedItem.ToString());
-			GUI.Properties.Settings.Default.Location = cbLocation.SelectedItem.ToString();
+			// Slope items are ints, so this round-trips them through their text. With nothing
+			// selected (a saved value not in the lists, or the location hidden) the saved value stays.
+			if (cbSlope.SelectedItem != null)
+				GUI.Properties.Settings.Default.Slope = Convert.ToInt32(cbSlope.SelectedItem.ToString());
+			if (cbLocation.SelectedItem != null)
+				GUI.Properties.Settings.Default.Location = cbLocation.SelectedItem.ToString();
 			// Only OK persists the settings; Cancel leaves them unchanged.
 			GUI.Properties.Settings.Default.Save();
 

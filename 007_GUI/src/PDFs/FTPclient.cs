@@ -86,6 +86,7 @@ namespace GUI.PDFs
                 //Liste aller Dateien
             request.Method = System.Net.WebRequestMethods.Ftp.ListDirectory;
             FtpWebResponse response = (FtpWebResponse)request.GetResponse();
+            response.Close();
             ret = true;
             }
             catch (Exception ex) { ret = false; }
@@ -143,20 +144,23 @@ namespace GUI.PDFs
         {
             try
             {
-                WebClient request = new WebClient();
-                request.Credentials = new NetworkCredential(User, Password);
-                byte[] fileData;
-                if (remoteFolder == "")
+                using (WebClient request = new WebClient())
                 {
-                    fileData = request.DownloadData("ftp://" + Adress + "/" + filename);
+                    request.Credentials = new NetworkCredential(User, Password);
+                    byte[] fileData;
+                    if (remoteFolder == "")
+                    {
+                        fileData = request.DownloadData("ftp://" + Adress + "/" + filename);
+                    }
+                    else
+                    {
+                        fileData = request.DownloadData("ftp://" + Adress + "/" + remoteFolder + "/" + filename);
+                    }
+                    using (FileStream file = File.Create(destinationFolder + "/" + destinationFile))
+                    {
+                        file.Write(fileData, 0, fileData.Length);
+                    }
                 }
-                else
-                {
-                    fileData = request.DownloadData("ftp://" + Adress + "/" + remoteFolder + "/" + filename);
-                }
-                FileStream file = File.Create(destinationFolder + "/" + destinationFile);
-                file.Write(fileData, 0, fileData.Length);
-                file.Close();
             }
             catch (Exception ex)
             {
@@ -284,6 +288,7 @@ namespace GUI.PDFs
                         if (System.IO.File.Exists(this.currentLocation + "/" + RootFolder + "/" + item) && FileSize != ((int)new FileInfo(this.currentLocation + "/" + RootFolder + "/" + item).Length / 1024))
                         {
                             this.files4Copy.Add(currentLocation + "/" + RootFolder + "/" + item);
+                            this.updateSizeKB += FileSize;
                         }
                         else
                         {
@@ -415,11 +420,15 @@ namespace GUI.PDFs
         public int CheckForNewApplicationUpdate()
         {
             int res=0;
-            foreach (string item in GetFileList()) //Liste kommt vom anderen FTP
+            // Without a reachable server there is nothing to list, as in the other checks.
+            if (ftpIsValid)
             {
-                if (item.EndsWith(".txt") && item.StartsWith("ApplicationVersion_"))
+                foreach (string item in GetFileList()) //Liste kommt vom anderen FTP
                 {
-                    res = Convert.ToInt32(item.Replace(".txt", "").Replace("ApplicationVersion_","").Replace(".",""));
+                    if (item.EndsWith(".txt") && item.StartsWith("ApplicationVersion_"))
+                    {
+                        res = Math.Max(res, Convert.ToInt32(item.Replace(".txt", "").Replace("ApplicationVersion_","").Replace(".","")));
+                    }
                 }
             }
             return res;

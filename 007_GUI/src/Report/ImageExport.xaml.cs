@@ -38,8 +38,7 @@ namespace GUI.Report {
             double[] yRho2 = new double[ChartData.Count];
             double[] xTau = new double[ChartData.Count];
             double[] yTau = new double[ChartData.Count];
-            // Starts at 1, so index 0 of every array stays at 0 and plots as a point at (0, 0).
-            for (int i = 1; i < ChartData.Count; i++) {
+            for (int i = 0; i < ChartData.Count; i++) {
                 xRho1[i] = ChartData[i].Lambda;
                 // Reflection curves: RhoIn drawn green, RhoOut blue, on one chart.
                 yRho1[i] = ChartData[i].TauRho.RhoIn;
@@ -75,9 +74,8 @@ namespace GUI.Report {
         /// </summary>
         /// <param name="Filename">File must end with .png</param>
         public void SaveRho(string Filename) {
-            // OpenOrCreate does not truncate: a shorter image over an older, larger file leaves
-            // the old bytes at the end.
-            System.IO.FileStream stream = new System.IO.FileStream(Filename, System.IO.FileMode.OpenOrCreate);
+            // Create truncates an older, larger file.
+            System.IO.FileStream stream = new System.IO.FileStream(Filename, System.IO.FileMode.Create);
             // Writes PNG bytes whatever the file extension is.
             Export.SaveImage(this.chartRho, stream, ImageFormat.Png, 500, 250);
             stream.Close();
@@ -87,7 +85,7 @@ namespace GUI.Report {
         /// </summary>
         /// <param name="Filename">File must end wiht .png</param>
         public void SaveTau(string Filename) {
-            System.IO.FileStream stream = new System.IO.FileStream(Filename, System.IO.FileMode.OpenOrCreate);
+            System.IO.FileStream stream = new System.IO.FileStream(Filename, System.IO.FileMode.Create);
             Export.SaveImage(this.chartTau, stream, ImageFormat.Png, 500, 250);
             stream.Close();
         }

@@ -18,13 +18,13 @@ namespace GUI.UserControls
         AdobePDFWindowsFormsUserControl apwfuc = new AdobePDFWindowsFormsUserControl();
 
         /// <summary>
-        /// One WinForms control is reused for every document. It is set as the host child after
-        /// loading.
+        /// One WinForms control is reused for every document. It is set as the host child before
+        /// loading, so that the reader control exists when the file is given to it.
         /// </summary>
         public void ShowPDF(String PDFpath)
         {
-            apwfuc.ShowPDF(PDFpath);
             this.wfhPDF.Child = apwfuc;
+            apwfuc.ShowPDF(PDFpath);
         }
     }
 }

@@ -141,11 +141,11 @@ namespace GUI.UserControls
                     //Add Node to parent Node
                     node.Items.Add(directoryNode);
                 }
-                // The extension test is case-sensitive, so files ending in ".PDF" are not listed.
+                // The extension test ignores case, so files ending in ".PDF" are listed too.
                 foreach (FileInfo fileInfo in directoryInfo.EnumerateFiles())
                 {
                     //Just add these files which are PDFs
-                    if (fileInfo.Extension == ".pdf")
+                    if (fileInfo.Extension.Equals(".pdf", StringComparison.OrdinalIgnoreCase))
                     {
                         TreeViewItem fileNode = new TreeViewItem();
                         //Add icons

@@ -73,6 +73,9 @@ namespace GUI.UserControls {
         private void InitiateFilmDetails(Film film) {
             FillFilmManufacturerList(film);
 
+            // FillFilmManufacturerList has already re-attached the manufacturer handler, so it is
+            // taken off once before it is attached here.
+            cbManufacturer.SelectionChanged-=new SelectionChangedEventHandler(CBmanufacturer_SelectionChanged);
             cbManufacturer.SelectionChanged+=new SelectionChangedEventHandler(CBmanufacturer_SelectionChanged);
             cbCategory.SelectionChanged+=new SelectionChangedEventHandler(cbCategory_SelectionChanged);
             cbProduct.SelectionChanged+=new SelectionChangedEventHandler(CBproduct_SelectionChanged);
@@ -94,11 +97,11 @@ namespace GUI.UserControls {
         private void CBproduct_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             if (((ComboBox)sender).SelectedItem != null) {
 
-                // Refills the thickness list from the new product before it becomes the current
-                // film, with the product's own thickness preselected.
+                // The new product becomes the current film before the thickness list is refilled,
+                // with the product's own thickness preselected, so the thickness handler sees it.
                 myController.UpdateFilmProduct(position, (Film)((ComboBox)sender).SelectedItem);
-                FillFilmThicknessList((Film)((ComboBox)sender).SelectedItem);
                 film = (Film)((ComboBox)sender).SelectedItem;
+                FillFilmThicknessList((Film)((ComboBox)sender).SelectedItem);
                 FilmChanged(film, true);
             }
         }

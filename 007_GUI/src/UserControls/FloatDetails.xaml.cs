@@ -95,6 +95,10 @@ namespace GUI.UserControls
                 cbCategory.SelectionChanged -= new SelectionChangedEventHandler(CBCategory_SelectionChanged);
                 cbProduct.SelectionChanged -= new SelectionChangedEventHandler(CBproduct_SelectionChanged);
                 cbThickness.SelectionChanged -= new SelectionChangedEventHandler(CBthickness_SelectionChanged);
+                expLeft.Expanded -= new RoutedEventHandler(expLeft_Expanded);
+                expLeft.Collapsed -= new RoutedEventHandler(expLeft_Collapsed);
+                expRight.Expanded -= new RoutedEventHandler(expRight_Expanded);
+                expRight.Collapsed -= new RoutedEventHandler(expRight_Collapsed);
             }
             catch { }
 
@@ -123,7 +127,9 @@ namespace GUI.UserControls
             InitiateLayerDetails();
 
             // Selection handlers are attached only after the lists are filled, so the initial
-            // selection does not fire them.
+            // selection does not fire them. FillFloatManufacturerList has already re-attached the
+            // manufacturer handler, so it is taken off once before it is attached here.
+            cbManufacturer.SelectionChanged -= CBmanufacturer_SelectionChanged;
             cbManufacturer.SelectionChanged += CBmanufacturer_SelectionChanged;
             cbCategory.SelectionChanged += CBCategory_SelectionChanged;
             cbProduct.SelectionChanged += CBproduct_SelectionChanged;
