@@ -262,12 +262,12 @@ namespace C1.WPF.ReportViewer
         {
             if (Viewer == null || _elementZoom == null) return;
 
-            // update values in the list, if something changed
+            // update values in the list, if something changed, the page count included
             if (Viewer.IsFlowing && _elementZoom.Items.Contains(ViewMode.FitWidth))
             {
                 _elementZoom.ItemsSource = FixedZooms.Cast<object>();
             }
-            else if (!Viewer.IsFlowing && !_elementZoom.Items.Contains(ViewMode.FitWidth))
+            else if (!Viewer.IsFlowing && (!_elementZoom.Items.Contains(ViewMode.FitWidth) || _elementZoom.Items.Contains(ViewMode.TwoPages) != Viewer.PageCount > 1))
             {
                 var list = new List<object>();
                 list.Add(ViewMode.FitWidth);

@@ -53,16 +53,18 @@ namespace C1.WPF.ReportViewer
                     _uiDispatcher = pageWrapper.Dispatcher;
                 }
 
-                // New pages go to the front so the most recently shown page loads first; each Add
-                // also posts its own Load, so several Load callbacks may be queued at once.
-                _pending.Insert(0, new ItemToLoad() { State = PdfPageLoadingState.Header, PageWrapper = pageWrapper });
+                // New pages go to the front so the most recently shown page loads first, a page
+                // already pending keeps its place and state; each Add also posts its own Load, so
+                // several Load callbacks may be queued at once.
+                if (!_pending.Any(i => i.PageWrapper == pageWrapper))
+                    _pending.Insert(0, new ItemToLoad() { State = PdfPageLoadingState.Header, PageWrapper = pageWrapper });
                 PlatformIndependent.BeginInvoke(_uiDispatcher, new System.Action(() => Load()));
             }
 
             public void Load()
             {
                 // While suspended the posted callback just ends without rescheduling; loading
-                // picks up again on a later Add or on the next layout pass after ContinueLayout.
+                // picks up again on a later Add or on the Load that ContinueLayout posts.
                 if (IsSuspended)
                     return;
 
@@ -186,7 +188,9 @@ namespace C1.WPF.ReportViewer
                         {
                             _addedInthisLayoutPass = true;
                             Content = PageElement;
-                            Loader.Add(this);
+                            // A page that scrolls back into view is loaded only once.
+                            if (!IsFullyLoaded)
+                                Loader.Add(this);
                         }
 
                     Loader.MakeFirst(this);
@@ -313,6 +317,8 @@ namespace C1.WPF.ReportViewer
         {
             base.ContinueLayout();
             _loader.IsSuspended = false;
+            // Visible pages still loading when layout was suspended go on loading.
+            PlatformIndependent.BeginInvoke(Dispatcher, new System.Action(() => _loader.Load()));
             foreach (var wrapper in _pagesWrappers)
             {
                 // Cache visible pages
@@ -497,13 +503,12 @@ namespace C1.WPF.ReportViewer
         {
             foreach (PdfPageElementWrapper wrapper in _pagesWrappers)
             {
-                // Converts the global index to a page and then to the first text block whose start
-                // is at or after it.
+                // Converts the global index to a page and then to the text block that holds it.
                 if (index < wrapper.Page.PageText.Length)
                 {
                     foreach (KeyValuePair<TextBlock, int> pair in wrapper.PageElement.TextBlockIndex)
                     {
-                        if (pair.Value >= index && index <= pair.Value + pair.Key.Text.Length)
+                        if (pair.Value <= index && index <= pair.Value + pair.Key.Text.Length)
                         {
                             ScrollIntoView(wrapper, pair.Key);
                             break;
@@ -838,7 +843,7 @@ namespace C1.WPF.ReportViewer
                 GeneralTransform inverse;
                 try
                 {
-                    // A singular transform, such as one with zero scale, makes Inverse throw; such
+                    // A singular transform, such as one with zero scale, has no Inverse; such
                     // blocks can never be hit.
                     inverse = textBlock.RenderTransform.Inverse;
                 }
@@ -847,6 +852,8 @@ namespace C1.WPF.ReportViewer
                     // matrix not invertible
                     continue;
                 }
+                if (inverse == null)
+                    continue;
                 var pointInBlock = inverse.Transform(point);
                 var dist = Distance(pointInBlock, GetSize(textBlock));
                 if (dist < nearestDist)

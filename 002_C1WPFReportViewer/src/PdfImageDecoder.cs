@@ -39,13 +39,13 @@ namespace C1.WPF.ReportViewer
                     // 1. RGB
                     ImageSource img = GetImageRGB(obj, width, height, data);
 
-                    // 2. Monochrome
-                    if (img == null)
-                        img = GetImageMonochrome(obj, width, height, data);
-
-                    // 3. Indexed
+                    // 2. Indexed, before monochrome: a two-colour palette also has one bit a pixel
                     if (img == null)
                         img = GetImageIndexed(colorSpaceDict, obj, width, height, data);
+
+                    // 3. Monochrome
+                    if (img == null)
+                        img = GetImageMonochrome(obj, width, height, data);
 
                     // 4. DEVICEGRAY
                     if (img == null)
@@ -206,6 +206,16 @@ namespace C1.WPF.ReportViewer
                 if (width <= 0 || height <= 0 || bitsPerComponent <= 0 || data.Length < rowBytes * height)
                     return null;
 
+                // The base colour space is a name, or an ICC profile (also by reference) whose
+                // component count gives the device space.
+                var baseCS = PdfObject.Dereference(arr[1]) as string;
+                var iccBased = PdfObject.AsList(arr[1]);
+                if (iccBased != null && iccBased.Count > 1 && object.Equals(iccBased[0], "/ICCBased"))
+                {
+                    var n = ((PdfObject)iccBased[1]).GetString("/N");
+                    baseCS = n == "1" ? "/DeviceGray" : n == "4" ? "/DeviceCMYK" : "/DeviceRGB";
+                }
+
                 var bmp = CreateBitmap(width, height);
                 int pos = 0;
                 for (int y = 0; y < height; y++)
@@ -224,7 +234,7 @@ namespace C1.WPF.ReportViewer
                         bitBuf ^= palIndex << (bits - bitsPerComponent);
                         bits -= bitsPerComponent;
 
-                        var color = GetPaletteColor(pal, (string)arr[1], palIndex);
+                        var color = GetPaletteColor(pal, baseCS, palIndex);
                         SetPixel(bmp, x, y, color);
                     }
                 }
@@ -292,6 +302,9 @@ namespace C1.WPF.ReportViewer
                         byte gray = (byte)(bitBuf >> (bits - bitsPerComponent));
                         bitBuf ^= gray << (bits - bitsPerComponent);
                         bits -= bitsPerComponent;
+                        // Fewer bits than eight are scaled to 0..255.
+                        if (bitsPerComponent < 8)
+                            gray = (byte)(gray * 255 / ((1 << bitsPerComponent) - 1));
 
                         var color = mask 
                             ? Color.FromArgb(gray, 255, 255, 255)

@@ -395,7 +395,7 @@ namespace C1.WPF.ReportViewer
 
             if (p == 2)
             {
-                for (int j = 0; j < data.Length / columns; j++)
+                for (int j = 0; j < data.Length / (columns * colors); j++)
                 {
                     int k = colors * (j * columns + 1);
                     for (int l = colors; l < columns * colors; l++)

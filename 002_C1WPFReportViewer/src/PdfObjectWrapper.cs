@@ -67,7 +67,7 @@ namespace C1.WPF.ReportViewer
                 var target = this.PdfObject.GetValue("/Dest");
 
                 var arr = target as List<object>;
-                if (arr != null && arr[0] is PdfObject)
+                if (arr != null && arr.Count > 0 && arr[0] is PdfObject)
                     return GetPage((PdfObject)arr[0]);
                 if (target is byte[])
                     return GetPage(PdfEncoding.GetString((byte[])target));
@@ -78,7 +78,7 @@ namespace C1.WPF.ReportViewer
                     target = a.GetValue("/D");
                     arr = target as List<object>;
                     if (arr != null && arr.Count>0)
-                        return GetPage((PdfObject)arr[0]);
+                        return GetPage(arr[0] as PdfObject);
                     if (target is byte[])
                         return GetPage(PdfEncoding.GetString((byte[])target));
                 }
@@ -109,6 +109,10 @@ namespace C1.WPF.ReportViewer
                                 var key = PdfEncoding.GetString(list[i] as byte[]);
                                 if (key.Equals(name))
                                 {
+                                    // The destination array may stand in the name tree itself.
+                                    var dest = PdfObject.AsList(list[i + 1]);
+                                    if (dest != null && dest.Count > 0)
+                                        return GetPage(dest[0] as PdfObject);
                                     var obj2 = list[i + 1] as PdfObject;
                                     if (obj2 != null)
                                     {

@@ -910,7 +910,8 @@ namespace C1.WPF.ReportViewer
                     }
                 }
                 b.Append(")");
-                ShowString(PdfParser.UnquoteString(b.ToString()));
+                // The parts are decoded already, so only the parentheses come off.
+                ShowString(b.ToString(1, b.Length - 2));
                 return;
             }
 

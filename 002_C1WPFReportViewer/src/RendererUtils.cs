@@ -774,12 +774,12 @@ namespace C1.WPF.ReportViewer
                     if (!_toUnicode.ContainsKey(i))
                     {
                         _toUnicode.Add(i, chars.ToArray());
-                        // ToArray is taken before the increment, so each code keeps its own copy.
-                        // The last UTF-16 unit steps by one per code, e.g. range <10> <12> with
-                        // <0041> maps 0x10, 0x11 and 0x12 to A, B and C. The increment wraps from
-                        // 0xFFFF to 0.
-                        chars[chars.Count - 1]++;
                     }
+                    // ToArray is taken before the increment, so each code keeps its own copy.
+                    // The last UTF-16 unit steps by one per code, mapped before or not, e.g. range
+                    // <10> <12> with <0041> maps 0x10, 0x11 and 0x12 to A, B and C. The increment
+                    // wraps from 0xFFFF to 0.
+                    chars[chars.Count - 1]++;
                 }
             }
         }
@@ -807,7 +807,7 @@ namespace C1.WPF.ReportViewer
                 case "/UniGB-UTF16-H":
                 case "/UniKS-UTF16-H":
                 case "/UniJIS-UTF16-H":
-                    _encoding = Encoding.UTF8;
+                    _encoding = Encoding.BigEndianUnicode;
                     break;
                 case "/MacExpertEncoding":
                 case "/MacRomanEncoding":

@@ -138,7 +138,7 @@ namespace C1.WPF.ReportViewer
 
 			if (IsVerticalEncoding())
 			{
-				m.OffsetY = Offset * m.M22;
+				m.OffsetY += Offset * m.M22;
 			}
 			else
 			{
