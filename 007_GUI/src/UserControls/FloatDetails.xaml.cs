@@ -122,8 +122,8 @@ namespace GUI.UserControls
 
             FillFloatManufacturerList(glas);
 
-            // On the first fill this runs before the Expanded handlers are attached, so setting
-            // IsExpanded there does not call AddLayer.
+            // This runs while the Expanded handlers are detached, so setting IsExpanded there
+            // does not call AddLayer.
             InitiateLayerDetails();
 
             // Selection handlers are attached only after the lists are filled, so the initial
