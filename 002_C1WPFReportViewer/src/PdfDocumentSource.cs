@@ -53,10 +53,11 @@ namespace C1.WPF.ReportViewer
                     _uiDispatcher = pageWrapper.Dispatcher;
                 }
 
-                // New pages go to the front so the most recently shown page loads first, a page
-                // already pending keeps its place and state; each Add also posts its own Load, so
-                // several Load callbacks may be queued at once.
-                if (!_pending.Any(i => i.PageWrapper == pageWrapper))
+                // New pages go to the front so the most recently shown page loads first; a page
+                // already pending keeps its place and state, and a loaded page is not loaded
+                // again. Each Add also posts its own Load, so several Load callbacks may be queued
+                // at once.
+                if (!pageWrapper.IsFullyLoaded && !_pending.Any(i => i.PageWrapper == pageWrapper))
                     _pending.Insert(0, new ItemToLoad() { State = PdfPageLoadingState.Header, PageWrapper = pageWrapper });
                 PlatformIndependent.BeginInvoke(_uiDispatcher, new System.Action(() => Load()));
             }
@@ -188,9 +189,7 @@ namespace C1.WPF.ReportViewer
                         {
                             _addedInthisLayoutPass = true;
                             Content = PageElement;
-                            // A page that scrolls back into view is loaded only once.
-                            if (!IsFullyLoaded)
-                                Loader.Add(this);
+                            Loader.Add(this);
                         }
 
                     Loader.MakeFirst(this);

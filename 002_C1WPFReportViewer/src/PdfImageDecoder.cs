@@ -208,8 +208,9 @@ namespace C1.WPF.ReportViewer
 
                 // The base colour space is a name, or an ICC profile (also by reference) whose
                 // component count gives the device space.
-                var baseCS = PdfObject.Dereference(arr[1]) as string;
-                var iccBased = PdfObject.AsList(arr[1]);
+                var baseObj = PdfObject.Dereference(arr[1]);
+                var baseCS = baseObj as string;
+                var iccBased = baseObj as List<object>;
                 if (iccBased != null && iccBased.Count > 1 && object.Equals(iccBased[0], "/ICCBased"))
                 {
                     var n = ((PdfObject)iccBased[1]).GetString("/N");
