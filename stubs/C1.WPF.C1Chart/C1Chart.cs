@@ -1,7 +1,7 @@
 /*
  * Stand-in for the chart control of C1.WPF.C1Chart: a canvas that draws its XY series as plain
- * WPF lines and dots inside the axes' ranges, with the members that ImageExport calls. 001's
- * AxisCollection holds the axes.
+ * WPF lines and dots inside the axes' ranges, with the members that ImageExport calls. The
+ * chart assembly's own AxisCollection holds the axes.
  */
 using System.Collections.ObjectModel;
 using System.Windows;

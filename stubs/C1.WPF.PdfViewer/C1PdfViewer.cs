@@ -1,7 +1,7 @@
 /*
- * Stand-in for the PDF viewer control C1.WPF.PdfViewer: the viewer of 002 (C1ReportViewer) showing
- * the file through 002's PdfDocumentSource, with a print button that runs PrintCommand, which
- * prints the document unless the program sets its own.
+ * Stand-in for the PDF viewer control C1.WPF.PdfViewer: the viewer of C1.WPF.ReportViewer
+ * (C1ReportViewer) showing the file through its PdfDocumentSource, with a print button that runs
+ * PrintCommand, which prints the document unless the program sets its own.
  */
 using System.IO;
 using System.Windows;

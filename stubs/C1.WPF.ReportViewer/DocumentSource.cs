@@ -165,7 +165,7 @@ namespace C1.WPF.ReportViewer
     }
 
     /// <summary>
-    /// Prints the pages of a PDF like 002's HtmlPaginator, each scaled onto the printer's page.
+    /// Prints the pages of a PDF like this assembly's HtmlPaginator, each scaled onto the printer's page.
     /// </summary>
     internal class PdfPaginator : HtmlPaginator
     {
