@@ -22,7 +22,7 @@ namespace Torbedex.GlassConfigurator.Tests
             DirectoryInfo root = new DirectoryInfo(output);
             while (!File.Exists(Path.Combine(root.FullName, "GlassConfigurator.sln")))
                 root = root.Parent;
-            string gui = Path.Combine(root.FullName, "007_GUI");
+            string gui = Path.Combine(root.FullName, "GUI");
             string startPage = XDocument.Load(Path.Combine(gui, "src", "App.xaml")).Root.Attribute("StartupUri").Value;
 
             using PEReader pe = new PEReader(File.OpenRead(Path.Combine(gui, "bin", configuration, "net10.0-windows", "ZentaLor.dll")));

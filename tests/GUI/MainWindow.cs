@@ -3,7 +3,7 @@ using Torbedex.GlassConfigurator.Controller;
 namespace GUI
 {
     /// <summary>
-    /// The fields that the report-data half of 007's MainWindow (linked as source) reads from its
+    /// The fields that the report-data half of the program's MainWindow (linked as source) reads from its
     /// WPF half, which does not load on Linux.
     /// </summary>
     public partial class MainWindow
