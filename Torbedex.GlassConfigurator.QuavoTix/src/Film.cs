@@ -134,7 +134,7 @@ namespace Torbedex.GlassConfigurator.QuavoTix
         {
             // String CompareTo is culture-sensitive, so the sort order follows the current
             // culture's rules.
-            if (this.ProductName.ToString().CompareTo(((Film)otherObject).ProductName) == 0)
+            if (this.ProductName.CompareTo(((Film)otherObject).ProductName) == 0)
             {
                 if (this.Thickness > ((Film)otherObject).Thickness)
                 {
@@ -149,13 +149,13 @@ namespace Torbedex.GlassConfigurator.QuavoTix
                     return 0;
                 }
             }
-            else if (this.Category.ToString().CompareTo(((Film)otherObject).Category) == 0)
+            else if (this.Category.CompareTo(((Film)otherObject).Category) == 0)
             {
-                return this.ProductName.ToString().CompareTo(((Film)otherObject).ProductName);
+                return this.ProductName.CompareTo(((Film)otherObject).ProductName);
             }
             else
             {
-                return this.Category.ToString().CompareTo(((Film)otherObject).Category);
+                return this.Category.CompareTo(((Film)otherObject).Category);
             }
         }
     }

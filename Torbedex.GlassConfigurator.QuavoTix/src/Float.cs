@@ -176,7 +176,7 @@ namespace Torbedex.GlassConfigurator.QuavoTix
 		/// </summary>
 		public int CompareTo(object otherObject)
 		{
-			if (ProductName.ToString().CompareTo(((Float)otherObject).ProductName) == 0)
+			if (ProductName.CompareTo(((Float)otherObject).ProductName) == 0)
 			{
 				if (Thickness > ((Float)otherObject).Thickness)
 				{
@@ -192,7 +192,7 @@ namespace Torbedex.GlassConfigurator.QuavoTix
 				}
 			}
 			else
-				return ProductName.ToString().CompareTo(((Float)otherObject).ProductName);
+				return ProductName.CompareTo(((Float)otherObject).ProductName);
 		}
 
 		#endregion

@@ -34,8 +34,8 @@ namespace Torbedex.GlassConfigurator.QuavoTix
 		/// The property has no setter, yet the dictionary itself stays mutable, so callers fill it
 		/// by adding entries.
 		/// </summary>
-		System.Collections.Generic.Dictionary<int, TauRhoInRhoOut> SpectralValues { get; }
-		System.Collections.Generic.List<QuavoTix.ChartData> SpectralValueList { get; }
+		Dictionary<int, TauRhoInRhoOut> SpectralValues { get; }
+		List<ChartData> SpectralValueList { get; }
 
 		ColorValues ColorValues { get; set; }
 	}

@@ -158,7 +158,7 @@ namespace Torbedex.GlassConfigurator.QuavoTix
 		{
 			// Uses the culture-sensitive string comparison of ProductName only, so two layers with
 			// the same name compare equal; a non-Layer argument throws InvalidCastException.
-			return ProductName.ToString().CompareTo(((Layer)otherLayer).ProductName);
+			return ProductName.CompareTo(((Layer)otherLayer).ProductName);
 		}
 
 		#endregion
