@@ -526,15 +526,15 @@ namespace Torbedex.GlassConfigurator.Controller
             // exists.
             Float newFloat = new Float();
 
-            List<Float> temp = availableFloats;
+            List<Float> regionFloats = availableFloats;
             
             if (!allRegionsAllowed)
             {
-                temp = FilterRegion(Region, temp);
+                regionFloats = FilterRegion(Region, regionFloats);
             }
 
             //hersteller torbedex zu einer scheibe hinzufügen.
-            foreach (Float glas in temp)
+            foreach (Float glas in regionFloats)
             {
                 if (glas.ManufacturerName == "Torbedex")
                 {
@@ -543,7 +543,7 @@ namespace Torbedex.GlassConfigurator.Controller
             }
 
             //dicke 4, produkt float Extraclear hinzufügen. Wenn es existiert.
-            foreach (Float glas in temp)
+            foreach (Float glas in regionFloats)
             {
                 if (glas.Thickness == 4.0 && glas.ProductName == "Float Glass ExtraClear")
                 {
@@ -856,7 +856,7 @@ namespace Torbedex.GlassConfigurator.Controller
             // rules on film neighbours, by region and by manufacturer flags, and finally orders
             // it. Each neighbour test indexes around glas.Position inside its own try, so a
             // neighbour beyond either end of the list throws, is caught and counts as no laminate.
-            bool temp = false;
+            bool isLaminateFace = false;
             try
             {
                 // This marks a right face that lies on a film whose partner pane, two places on,
@@ -866,7 +866,7 @@ namespace Torbedex.GlassConfigurator.Controller
                    ((Float)configuration[glas.Position + 2]).LeftLayer == null &&
                    site == FloatSite.Right)
                 {
-                    temp = true;
+                    isLaminateFace = true;
                 }
             }
             catch
@@ -881,7 +881,7 @@ namespace Torbedex.GlassConfigurator.Controller
                    ((Float)configuration[glas.Position - 2]).RightLayer == null &&
                    site == FloatSite.Left)
                 {
-                    temp = true;
+                    isLaminateFace = true;
                 }
             }
             catch
@@ -932,7 +932,7 @@ namespace Torbedex.GlassConfigurator.Controller
             else
             {
                 // suche nach Position der beschichtung im Configurationspaket
-                if (temp)
+                if (isLaminateFace)
                 {
                     // A face on a film interface whose partner side is still free gets the
                     // connector's laminate coating list, chosen by pane alone without a position
@@ -1276,13 +1276,13 @@ namespace Torbedex.GlassConfigurator.Controller
             // Unlike pane and coating categories, film categories come from the catalogue after
             // region filtering unless all regions are allowed. A manufacturer with no films for
             // the region therefore yields an empty list.
-            List<Film> temp = availableFilms;
+            List<Film> regionFilms = availableFilms;
             if (!allRegionsAllowed)
             {
-                temp = FilterRegion(Region, availableFilms);
+                regionFilms = FilterRegion(Region, availableFilms);
             }
 
-            foreach (Film film in temp)
+            foreach (Film film in regionFilms)
             {
                 if (film.ManufacturerName == manufacturerName)
                 {
@@ -1367,15 +1367,15 @@ namespace Torbedex.GlassConfigurator.Controller
             // catalogue throws. The last film of the fixed manufacturer name then replaces it, and
             // a 0.38 film with the fixed product name replaces that if present. Unlike AddFloat,
             // the film is inserted at Position with no gap handling.
-            List<Film> temp = availableFilms;
+            List<Film> regionFilms = availableFilms;
             if (!allRegionsAllowed)
             {
-                temp = FilterRegion(Region, availableFilms);
+                regionFilms = FilterRegion(Region, availableFilms);
             }
-            Film newFilm = temp[0].Clone();
+            Film newFilm = regionFilms[0].Clone();
 
             //hersteller torbedex zu einer scheibe hinzufügen.
-            foreach (Film film in temp)
+            foreach (Film film in regionFilms)
             {
                 if (film.ManufacturerName == "Torbedex")
                 {
@@ -1383,7 +1383,7 @@ namespace Torbedex.GlassConfigurator.Controller
                 }
             }
             //hinzufügen von gaurdian PVB 0.38 als default
-            foreach (Film film in temp)
+            foreach (Film film in regionFilms)
             {
                 if (film.ManufacturerName == "Torbedex" &&
                     film.ProductName == "PVB Clear" &&
@@ -1754,13 +1754,13 @@ namespace Torbedex.GlassConfigurator.Controller
 
             // The lookup first tries the key built front to back. Only when that finds nothing
             // does it retry with the key built back to front.
-            SoundReductionResult soundreduciton = myConnector.GetRwFromHash(calculateHashFromConfiguration());
-            if (!soundreduciton.HasValues)
+            SoundReductionResult soundReduction = myConnector.GetRwFromHash(calculateHashFromConfiguration());
+            if (!soundReduction.HasValues)
             {
-                soundreduciton = myConnector.GetRwFromHash(calculateHashFromConfigurationReverse());
+                soundReduction = myConnector.GetRwFromHash(calculateHashFromConfigurationReverse());
             }
 
-            return soundreduciton;
+            return soundReduction;
 
         }
 
@@ -1971,8 +1971,7 @@ namespace Torbedex.GlassConfigurator.Controller
             {
                 if (location.Name == CurrentLocation)
                 {
-                    int AverageWinterTemperature = location.AverageWinterTemperatur;
-                    TemperatureDifference = (Math.Abs(Convert.ToInt32(AverageWinterTemperature.ToString())) + 20).ToString();
+                    TemperatureDifference = (Math.Abs(location.AverageWinterTemperatur) + 20).ToString();
                 }
             }
             return TemperatureDifference;

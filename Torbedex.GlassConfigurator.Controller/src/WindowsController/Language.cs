@@ -30,7 +30,7 @@ namespace Torbedex.GlassConfigurator.WindowsController
         /// </summary>
         public static String ReTranslate(String Language, String Phrase)
         {
-            return (myConnector.GetReTranslation(Language, Phrase));
+            return myConnector.GetReTranslation(Language, Phrase);
         }
 
         public static List<String> GetRegions()
