@@ -36,38 +36,38 @@ namespace Torbedex.GlassConfigurator.Connector
 
         #region GlassConfigurator Kernel Connection
         //<Basic 1 Floats>        
-        public List<QuavoTix.Float> ReadAllAvailableFloatsFromDatabase(bool IsUnrestricted)
+        public List<Float> ReadAllAvailableFloatsFromDatabase(bool IsUnrestricted)
         {
-            List<QuavoTix.Float> AvailableFloats = new List<QuavoTix.Float>();
+            List<Float> AvailableFloats = new List<Float>();
             
             if (IsUnrestricted)
             {
                 foreach (DataRow dr in myCon.GetDataTableFromQuery("select AllowedThicknessValue, ManufacturerID, ManufacturerName, SubstrateName, SubstrateTypeName, SubstrateTypeColor from v_AvailableSubstrates order by 2,4,3,1").Rows)
             {
-                    AvailableFloats.Add(new QuavoTix.Float(Convert.ToDouble(dr["AllowedThicknessValue"].ToString()), Convert.ToInt32(dr["ManufacturerID"].ToString()),DecryptString(dr["ManufacturerName"].ToString()), DecryptString(dr["SubstrateName"].ToString()), DecryptString(dr["SubstrateTypeName"].ToString()), Color.FromArgb(Convert.ToInt32(dr["SubstrateTypeColor"].ToString()))));
+                    AvailableFloats.Add(new Float(Convert.ToDouble(dr["AllowedThicknessValue"].ToString()), Convert.ToInt32(dr["ManufacturerID"].ToString()),DecryptString(dr["ManufacturerName"].ToString()), DecryptString(dr["SubstrateName"].ToString()), DecryptString(dr["SubstrateTypeName"].ToString()), Color.FromArgb(Convert.ToInt32(dr["SubstrateTypeColor"].ToString()))));
             }
             }
             else
             {
                 foreach (DataRow dr in myCon.GetDataTableFromQuery("select AllowedThicknessValue, ManufacturerID, ManufacturerName, SubstrateName, SubstrateTypeName, SubstrateTypeColor from v_AvailableSubstrates where IsAllowed != 0 order by 2,4,3,1").Rows)
                 {
-                AvailableFloats.Add(new QuavoTix.Float(Convert.ToDouble(dr["AllowedThicknessValue"].ToString()), Convert.ToInt32(dr["ManufacturerID"].ToString()), DecryptString(dr["ManufacturerName"].ToString()), DecryptString(dr["SubstrateName"].ToString()), DecryptString(dr["SubstrateTypeName"].ToString()), Color.FromArgb(Convert.ToInt32(dr["SubstrateTypeColor"].ToString()))));
+                AvailableFloats.Add(new Float(Convert.ToDouble(dr["AllowedThicknessValue"].ToString()), Convert.ToInt32(dr["ManufacturerID"].ToString()), DecryptString(dr["ManufacturerName"].ToString()), DecryptString(dr["SubstrateName"].ToString()), DecryptString(dr["SubstrateTypeName"].ToString()), Color.FromArgb(Convert.ToInt32(dr["SubstrateTypeColor"].ToString()))));
             }
             }
             AvailableFloats.Sort();
             return AvailableFloats;
         }
 
-        public List<QuavoTix.Measurement> ReadAllAvailableMeasurementsFromDatabase(QuavoTix.Float choosedFloat)
+        public List<Measurement> ReadAllAvailableMeasurementsFromDatabase(Float choosedFloat)
         {
-            List<QuavoTix.Measurement> Measurements = new List<QuavoTix.Measurement>();
+            List<Measurement> Measurements = new List<Measurement>();
 
             foreach (DataRow dr in myCon.GetDataTableFromQuery("select distinct width from v_SubstrateMeasurement where ManufacturerName = '" + EncryptString(choosedFloat.ManufacturerName) + "' and SubstrateName = '" + EncryptString(choosedFloat.ProductName) + "'").Rows)
             {
-                QuavoTix.Measurement CurrentMeasurement = new Measurement(Convert.ToInt32(dr[0]));
+                Measurement CurrentMeasurement = new Measurement(Convert.ToInt32(dr[0]));
                 foreach (DataRow mr in myCon.GetDataTableFromQuery("select Lambda, Tau, Rho, Rho_ from v_SubstrateMeasurement where ManufacturerName = '" + EncryptString(choosedFloat.ManufacturerName) + "' and SubstrateName = '" + EncryptString(choosedFloat.ProductName) + "' and Width = " + dr[0].ToString().Replace(",",".")).Rows)
                 {
-                    QuavoTix.MeasurementItem CurrentMeasurementItem = new MeasurementItem(Convert.ToInt32(mr["Lambda"]), Convert.ToDouble(mr["Tau"]), Convert.ToDouble(mr["Rho"]), Convert.ToDouble(mr["Rho_"]));
+                    MeasurementItem CurrentMeasurementItem = new MeasurementItem(Convert.ToInt32(mr["Lambda"]), Convert.ToDouble(mr["Tau"]), Convert.ToDouble(mr["Rho"]), Convert.ToDouble(mr["Rho_"]));
                     CurrentMeasurement.MeasurementItems.Add(CurrentMeasurementItem);
                 }
                 Measurements.Add(CurrentMeasurement);
@@ -78,13 +78,13 @@ namespace Torbedex.GlassConfigurator.Connector
         // </Basic 1 Floats>
 
         //<Basic 2 Gases>
-        public List<QuavoTix.Gas> ReadAllAvailableGasesFromDatabase()
+        public List<Gas> ReadAllAvailableGasesFromDatabase()
         {
-            List<QuavoTix.Gas> AvailableGases = new List<Gas>();
+            List<Gas> AvailableGases = new List<Gas>();
 
             foreach (DataRow dr in myCon.GetDataTableFromQuery("select distinct GasName from v_Gases order by 1").Rows)
             {
-                QuavoTix.Gas CurrentGas = new Gas();
+                Gas CurrentGas = new Gas();
                 CurrentGas.Name = dr["GasName"].ToString();
                 foreach (DataRow gr in myCon.GetDataTableFromQuery("select TemperatureDegree, Rho, My, c, Lambda from v_Gases where GasName = '" + EscapeSqlLiteral(dr["GasName"].ToString()) + "'").Rows)
                 {
@@ -101,10 +101,10 @@ namespace Torbedex.GlassConfigurator.Connector
         //</Basic 2 Gases>
 
         //<Basic 3 ReferenceValues>       
-        public QuavoTix.ReferenceValues ReadAllReferenceValuesFromDatabase()
+        public ReferenceValues ReadAllReferenceValuesFromDatabase()
         {
-            QuavoTix.ReferenceValues.GetOnlyInstance().Clear();
-            QuavoTix.ReferenceValues rv = QuavoTix.ReferenceValues.GetOnlyInstance();
+            ReferenceValues.GetOnlyInstance().Clear();
+            ReferenceValues rv = ReferenceValues.GetOnlyInstance();
 
             foreach (DataRow dr in myCon.GetDataTableFromQuery("select Lambda, D from v_a_EN410_D_Lambda order by Lambda").Rows)
             {
@@ -180,8 +180,8 @@ namespace Torbedex.GlassConfigurator.Connector
         }
         public ReferenceValues ReadAllReferenceValuesFromDatabaseGOST()
         {
-            QuavoTix.ReferenceValues.GetOnlyInstance().Clear();
-            QuavoTix.ReferenceValues rv = QuavoTix.ReferenceValues.GetOnlyInstance();
+            ReferenceValues.GetOnlyInstance().Clear();
+            ReferenceValues rv = ReferenceValues.GetOnlyInstance();
 
             foreach (DataRow dr in myCon.GetDataTableFromQuery("select Lambda, D from v_a_ISO9050_D_Lambda order by Lambda").Rows)
             {
@@ -263,36 +263,36 @@ namespace Torbedex.GlassConfigurator.Connector
         // </Basic 3 ReferenceValues>
 
         //<Layer 1 Layers>       
-        public List<QuavoTix.Layer> ReadAllAvailableLayersFromDatabase(bool IsUnrestricted)
+        public List<Layer> ReadAllAvailableLayersFromDatabase(bool IsUnrestricted)
         {
-            List<QuavoTix.Layer> Layers = new List<QuavoTix.Layer>();
+            List<Layer> Layers = new List<Layer>();
             
             foreach (DataRow dr in myCon.GetDataTableFromQuery("select distinct ManufacturerID, ManufacturerName, LayerName, LayerTypeName, LayerTypeColor from v_AvailableLayers order by 1,3,2").Rows)
             {
-                Layers.Add(new QuavoTix.Layer(Convert.ToInt32(dr["ManufacturerID"].ToString()), DecryptString(dr["ManufacturerName"].ToString()), DecryptString(dr["LayerName"].ToString()), DecryptString(dr["LayerTypeName"].ToString()), Color.FromArgb(Convert.ToInt32(dr["LayerTypeColor"].ToString()))));
+                Layers.Add(new Layer(Convert.ToInt32(dr["ManufacturerID"].ToString()), DecryptString(dr["ManufacturerName"].ToString()), DecryptString(dr["LayerName"].ToString()), DecryptString(dr["LayerTypeName"].ToString()), Color.FromArgb(Convert.ToInt32(dr["LayerTypeColor"].ToString()))));
             }
             Layers.Sort();
             return Layers;
                 }
 
-        public List<QuavoTix.Measurement> ReadAllAvailableMeasurementsFromDatabase(QuavoTix.Layer choosedLayer, QuavoTix.Film folie)
+        public List<Measurement> ReadAllAvailableMeasurementsFromDatabase(Layer choosedLayer, Film folie)
         {
-            List<QuavoTix.Measurement> Measurements = new List<QuavoTix.Measurement>();
+            List<Measurement> Measurements = new List<Measurement>();
                 
             if (folie == null)
                 {
                 foreach (DataRow dr in myCon.GetDataTableFromQuery("select distinct substratewidth from v_LayerMeasurement where ManufacturerName = '" + EncryptString(choosedLayer.ManufacturerName) + "' and LayerName = '" + EncryptString(choosedLayer.ProductName) + "' and substratewidth is not null").Rows)
                 {
-                    QuavoTix.Measurement CurrentMeasurement = new Measurement(Convert.ToInt32(dr[0]));
+                    Measurement CurrentMeasurement = new Measurement(Convert.ToInt32(dr[0]));
                     foreach (DataRow sr in myCon.GetDataTableFromQuery("select distinct SubstrateManufacturerName, SubstrateName, Epsilon_n from v_LayerMeasurement where ManufacturerName = '" + EncryptString(choosedLayer.ManufacturerName) + "' and LayerName = '" + EncryptString(choosedLayer.ProductName) + "' and substratewidth = '" + dr[0].ToString().Replace(",", ".") + "'").Rows)
                     {
                         foreach (DataRow mr in myCon.GetDataTableFromQuery("select Lambda, Tau, Rho, Rho_ from v_LayerMeasurement where ManufacturerName = '" + EncryptString(choosedLayer.ManufacturerName) + "' and LayerName = '" + EncryptString(choosedLayer.ProductName) + "' and SubstrateManufacturerName = '" + sr["SubstrateManufacturerName"] + "' and SubstrateName = '" + sr["SubstrateName"] + "' and substratewidth = '" + dr[0].ToString().Replace(",", ".") + "'").Rows)
                         {
-                            QuavoTix.MeasurementItem CurrentMeasurementItem = new MeasurementItem(Convert.ToInt32(mr["Lambda"]), Convert.ToDouble(mr["Tau"]), Convert.ToDouble(mr["Rho"]), Convert.ToDouble(mr["Rho_"]));
+                            MeasurementItem CurrentMeasurementItem = new MeasurementItem(Convert.ToInt32(mr["Lambda"]), Convert.ToDouble(mr["Tau"]), Convert.ToDouble(mr["Rho"]), Convert.ToDouble(mr["Rho_"]));
                             CurrentMeasurement.MeasurementItems.Add(CurrentMeasurementItem);
                         }
-                        QuavoTix.Float CurrentFloat = new Torbedex.GlassConfigurator.QuavoTix.Float(Convert.ToDouble(dr["substratewidth"].ToString()), 0, DecryptString(sr["SubstrateManufacturerName"].ToString()), DecryptString(sr["SubstrateName"].ToString()), null, Color.AntiqueWhite);
-                        foreach (Torbedex.GlassConfigurator.QuavoTix.Measurement msm in this.ReadAllAvailableMeasurementsFromDatabase(CurrentFloat))
+                        Float CurrentFloat = new Float(Convert.ToDouble(dr["substratewidth"].ToString()), 0, DecryptString(sr["SubstrateManufacturerName"].ToString()), DecryptString(sr["SubstrateName"].ToString()), null, Color.AntiqueWhite);
+                        foreach (Measurement msm in this.ReadAllAvailableMeasurementsFromDatabase(CurrentFloat))
                         {
                             CurrentFloat.FloatMeasurements.Add(msm);
                         }
@@ -304,14 +304,14 @@ namespace Torbedex.GlassConfigurator.Connector
             }
             else
             {
-                QuavoTix.Measurement CurrentMeasurement = new QuavoTix.Measurement(0d);
+                Measurement CurrentMeasurement = new Measurement(0d);
                 if (myCon.GetDataTableFromQuery("select Lambda, Tau, Rho, Rho_, Epsilon_n from v_LayerMeasurement where ManufacturerName = '" + EncryptString(choosedLayer.ManufacturerName) + "' and LayerName = '" + EncryptString(choosedLayer.ProductName) + "' and FilmName = '" + EncryptString(folie.ProductName) + "'").Rows.Count > 0)
             {
                     foreach (DataRow mr in myCon.GetDataTableFromQuery("select Lambda, Tau, Rho, Rho_, Epsilon_n from v_LayerMeasurement where ManufacturerName = '" + EncryptString(choosedLayer.ManufacturerName) + "' and LayerName = '" + EncryptString(choosedLayer.ProductName) + "' and FilmName = '" + EncryptString(folie.ProductName) + "'").Rows)
                 {
                         CurrentMeasurement.Epsilon = Convert.ToDouble(mr["Epsilon_n"]);
                         CurrentMeasurement.ReferenceFloat = null;
-                        QuavoTix.MeasurementItem CurrentMeasurementItem = new MeasurementItem(Convert.ToInt32(mr["Lambda"]), Convert.ToDouble(mr["Tau"]), Convert.ToDouble(mr["Rho"]), Convert.ToDouble(mr["Rho_"]));
+                        MeasurementItem CurrentMeasurementItem = new MeasurementItem(Convert.ToInt32(mr["Lambda"]), Convert.ToDouble(mr["Tau"]), Convert.ToDouble(mr["Rho"]), Convert.ToDouble(mr["Rho_"]));
                         CurrentMeasurement.MeasurementItems.Add(CurrentMeasurementItem);
                         }
                     Measurements.Add(CurrentMeasurement);
@@ -323,46 +323,46 @@ namespace Torbedex.GlassConfigurator.Connector
         //</Layer 1 Layers>
 
         //<Layer 2 Films>                                                                                                                                                                                                        
-        public List<QuavoTix.Film> ReadAllAvailableFilmsFromDatabase(bool IsUnrestricted)
+        public List<Film> ReadAllAvailableFilmsFromDatabase(bool IsUnrestricted)
         {
-            List<QuavoTix.Film> AvailableFilms = new List<QuavoTix.Film>();            
+            List<Film> AvailableFilms = new List<Film>();            
 
             if (IsUnrestricted)
             {
                 foreach (DataRow dr in myCon.GetDataTableFromQuery("select ManufacturerID, AllowedThicknessValue, ManufacturerName, FilmName, FilmTypeName, FilmTypeColor from v_AvailableFilms where HasMeasurement = 1 and ManufacturerName = '" + EncryptString("Torbedex") + "' order by 2,4,3,1").Rows)
                     {
-                    AvailableFilms.Add(new Torbedex.GlassConfigurator.QuavoTix.Film(Convert.ToInt32(dr["ManufacturerID"].ToString()), Convert.ToDouble(dr["AllowedThicknessValue"].ToString()), DecryptString(dr["ManufacturerName"].ToString()), DecryptString(dr["FilmName"].ToString()), DecryptString(dr["FilmTypeName"].ToString()), Color.FromArgb(Convert.ToInt32(dr["FilmTypeColor"].ToString()))));
+                    AvailableFilms.Add(new Film(Convert.ToInt32(dr["ManufacturerID"].ToString()), Convert.ToDouble(dr["AllowedThicknessValue"].ToString()), DecryptString(dr["ManufacturerName"].ToString()), DecryptString(dr["FilmName"].ToString()), DecryptString(dr["FilmTypeName"].ToString()), Color.FromArgb(Convert.ToInt32(dr["FilmTypeColor"].ToString()))));
                 }
                 foreach (DataRow dr in myCon.GetDataTableFromQuery("select ManufacturerID, AllowedThicknessValue, ManufacturerName, FilmName, FilmTypeName, FilmTypeColor from v_AvailableFilms where HasMeasurement = 1 and ManufacturerName != '" + EncryptString("Torbedex") + "' order by 2,4,3,1").Rows)
                 {
-                    AvailableFilms.Add(new Torbedex.GlassConfigurator.QuavoTix.Film(Convert.ToInt32(dr["ManufacturerID"].ToString()), Convert.ToDouble(dr["AllowedThicknessValue"].ToString()), DecryptString(dr["ManufacturerName"].ToString()), DecryptString(dr["FilmName"].ToString()), DecryptString(dr["FilmTypeName"].ToString()), Color.FromArgb(Convert.ToInt32(dr["FilmTypeColor"].ToString()))));
+                    AvailableFilms.Add(new Film(Convert.ToInt32(dr["ManufacturerID"].ToString()), Convert.ToDouble(dr["AllowedThicknessValue"].ToString()), DecryptString(dr["ManufacturerName"].ToString()), DecryptString(dr["FilmName"].ToString()), DecryptString(dr["FilmTypeName"].ToString()), Color.FromArgb(Convert.ToInt32(dr["FilmTypeColor"].ToString()))));
                 }  
                 }
             else
                 {
                 foreach (DataRow dr in myCon.GetDataTableFromQuery("select ManufacturerID, AllowedThicknessValue, ManufacturerName, FilmName, FilmTypeName, FilmTypeColor from v_AvailableFilms where IsAllowed != 0 and HasMeasurement = 1 and ManufacturerName = '" + EncryptString("Torbedex") +  "' order by 2,4,3,1").Rows)
                     {
-                    AvailableFilms.Add(new Torbedex.GlassConfigurator.QuavoTix.Film(Convert.ToInt32(dr["ManufacturerID"].ToString()), Convert.ToDouble(dr["AllowedThicknessValue"].ToString()), DecryptString(dr["ManufacturerName"].ToString()), DecryptString(dr["FilmName"].ToString()), DecryptString(dr["FilmTypeName"].ToString()), Color.FromArgb(Convert.ToInt32(dr["FilmTypeColor"].ToString()))));
+                    AvailableFilms.Add(new Film(Convert.ToInt32(dr["ManufacturerID"].ToString()), Convert.ToDouble(dr["AllowedThicknessValue"].ToString()), DecryptString(dr["ManufacturerName"].ToString()), DecryptString(dr["FilmName"].ToString()), DecryptString(dr["FilmTypeName"].ToString()), Color.FromArgb(Convert.ToInt32(dr["FilmTypeColor"].ToString()))));
                     }
                 foreach (DataRow dr in myCon.GetDataTableFromQuery("select ManufacturerID, AllowedThicknessValue, ManufacturerName, FilmName, FilmTypeName, FilmTypeColor from v_AvailableFilms where IsAllowed != 0 and HasMeasurement = 1 and ManufacturerName != '" + EncryptString("Torbedex") + "' order by 2,4,3,1").Rows)
                     {
-                    AvailableFilms.Add(new Torbedex.GlassConfigurator.QuavoTix.Film(Convert.ToInt32(dr["ManufacturerID"].ToString()), Convert.ToDouble(dr["AllowedThicknessValue"].ToString()), DecryptString(dr["ManufacturerName"].ToString()), DecryptString(dr["FilmName"].ToString()), DecryptString(dr["FilmTypeName"].ToString()), Color.FromArgb(Convert.ToInt32(dr["FilmTypeColor"].ToString()))));
+                    AvailableFilms.Add(new Film(Convert.ToInt32(dr["ManufacturerID"].ToString()), Convert.ToDouble(dr["AllowedThicknessValue"].ToString()), DecryptString(dr["ManufacturerName"].ToString()), DecryptString(dr["FilmName"].ToString()), DecryptString(dr["FilmTypeName"].ToString()), Color.FromArgb(Convert.ToInt32(dr["FilmTypeColor"].ToString()))));
                     }
             }
             AvailableFilms.Sort();
             return AvailableFilms;
         }
 
-        public List<QuavoTix.Measurement> ReadAllAvailableMeasurementsFromDatabase(QuavoTix.Film choosedFilm)
+        public List<Measurement> ReadAllAvailableMeasurementsFromDatabase(Film choosedFilm)
         {
-            List<QuavoTix.Measurement> Measurements = new List<QuavoTix.Measurement>();
+            List<Measurement> Measurements = new List<Measurement>();
 
             foreach (DataRow dr in myCon.GetDataTableFromQuery("select distinct width from v_FilmMeasurement where ManufacturerName = '" + EncryptString(choosedFilm.ManufacturerName) + "' and FilmName = '" + EncryptString(choosedFilm.ProductName) + "'").Rows)
             {
-                QuavoTix.Measurement CurrentMeasurement = new Measurement(Convert.ToDouble(dr[0]));
+                Measurement CurrentMeasurement = new Measurement(Convert.ToDouble(dr[0]));
                 foreach (DataRow mr in myCon.GetDataTableFromQuery("select Lambda, Tau from v_FilmMeasurement where ManufacturerName = '" + EncryptString(choosedFilm.ManufacturerName) + "' and FilmName = '" + EncryptString(choosedFilm.ProductName) + "' and Width = '" + dr[0].ToString().Replace(",", ".") + "'").Rows)
                 {
-                    QuavoTix.MeasurementItem CurrentMeasurementItem = new MeasurementItem(Convert.ToInt32(mr["Lambda"]), Convert.ToDouble(mr["Tau"]), 0, 0);
+                    MeasurementItem CurrentMeasurementItem = new MeasurementItem(Convert.ToInt32(mr["Lambda"]), Convert.ToDouble(mr["Tau"]), 0, 0);
                     CurrentMeasurement.MeasurementItems.Add(CurrentMeasurementItem);
                 }
                 Measurements.Add(CurrentMeasurement);
@@ -401,9 +401,8 @@ namespace Torbedex.GlassConfigurator.Connector
                     throw (new Exception("Translation for '" + Phrase + "' in " + Language + " not found."));
                 }
             }
-            catch (Exception ex)
+            catch
             {
-                ex.ToString();
                 return "translation not found";
             }
         }
@@ -451,7 +450,7 @@ namespace Torbedex.GlassConfigurator.Connector
 
         public List<Layer> GetAllAllowedLayersForFloat(Float glas, string PositionPane)
         {
-            List<Torbedex.GlassConfigurator.QuavoTix.Layer> layerList = new List<Torbedex.GlassConfigurator.QuavoTix.Layer>();
+            List<Layer> layerList = new List<Layer>();
 
             List<String> AvailableLayerNames = new List<string>();
 
@@ -477,7 +476,7 @@ namespace Torbedex.GlassConfigurator.Connector
 
         public List<Layer> GetAllAllowedLayersForFloat(Float glas)
         {
-            List<Torbedex.GlassConfigurator.QuavoTix.Layer> layerList = new List<Torbedex.GlassConfigurator.QuavoTix.Layer>();
+            List<Layer> layerList = new List<Layer>();
 
             foreach (DataRow dr in myCon.GetDataTableFromQuery("SELECT distinct  layermanufacturerid, layermanufacturername, layername, layertypename, layertypecolor FROM v_SubstrateThicknessLayer where substratename = '" + EncryptString(glas.ProductName) + "' and allowedthicknessvalue = " + glas.Thickness.ToString().Replace(",", ".") + " and IsAllowed = 1 order by 1,3,2").Rows)
             {
@@ -770,9 +769,9 @@ namespace Torbedex.GlassConfigurator.Connector
 
     #endregion
 
-    public List<Torbedex.GlassConfigurator.QuavoTix.Layer> FilterLayersForRegion(string Region, List<Torbedex.GlassConfigurator.QuavoTix.Layer> Layers)
+    public List<Layer> FilterLayersForRegion(string Region, List<Layer> Layers)
     {
-        List<Torbedex.GlassConfigurator.QuavoTix.Layer> Layerresult = new List<Layer>();
+        List<Layer> Layerresult = new List<Layer>();
         foreach (DataRow dr in myCon.GetDataTableFromQuery("SELECT LayerName FROM v_LayerRegion where RegionName = '" + EscapeSqlLiteral(Region) + "'").Rows)
         {
             foreach (Layer Layer in Layers)
@@ -786,9 +785,9 @@ namespace Torbedex.GlassConfigurator.Connector
         return Layerresult;
     }
 
-    public List<Torbedex.GlassConfigurator.QuavoTix.Film> FilterFilmsForRegion(string Region, List<Torbedex.GlassConfigurator.QuavoTix.Film> Films)
+    public List<Film> FilterFilmsForRegion(string Region, List<Film> Films)
     {
-        List<Torbedex.GlassConfigurator.QuavoTix.Film> Filmresult = new List<Film>();
+        List<Film> Filmresult = new List<Film>();
         foreach (DataRow dr in myCon.GetDataTableFromQuery("SELECT FilmName FROM v_FilmRegion where RegionName = '" + EscapeSqlLiteral(Region) + "'").Rows)
         {
             foreach (Film Film in Films)
@@ -802,12 +801,12 @@ namespace Torbedex.GlassConfigurator.Connector
         return Filmresult;
     }
 
-    public List<Torbedex.GlassConfigurator.QuavoTix.Float> FilterFloatsForRegion(string Region, List<Torbedex.GlassConfigurator.QuavoTix.Float> Floats)
+    public List<Float> FilterFloatsForRegion(string Region, List<Float> Floats)
     {
-        List<Torbedex.GlassConfigurator.QuavoTix.Float> Floatresult = new List<Torbedex.GlassConfigurator.QuavoTix.Float>();
+        List<Float> Floatresult = new List<Float>();
         foreach (DataRow dr in myCon.GetDataTableFromQuery("SELECT SubstrateName FROM v_SubstrateRegion where RegionName = '" + EscapeSqlLiteral(Region) + "'").Rows)
         {
-            foreach (Torbedex.GlassConfigurator.QuavoTix.Float Float in Floats)
+            foreach (Float Float in Floats)
             {
                 if (DecryptString(dr["SubstrateName"].ToString()) == Float.ProductName)
                 {

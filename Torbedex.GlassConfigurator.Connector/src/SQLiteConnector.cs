@@ -56,7 +56,7 @@ namespace Torbedex.GlassConfigurator.Connector
             {
                 // Opening the file and reading its schema is the actual check, and the connection
                 // is closed afterwards whether or not it was already open.
-                if (connection.State != System.Data.ConnectionState.Open)
+                if (connection.State != ConnectionState.Open)
                     connection.Open();
                 using (SQLiteCommand command = new SQLiteCommand("select count(*) from sqlite_master", connection))
                     command.ExecuteScalar();
@@ -78,7 +78,7 @@ namespace Torbedex.GlassConfigurator.Connector
         /// <returns>a data table holding the rows returned by the query</returns>
         public DataTable GetDataTableFromQuery(String query)
         {
-            if (connection.State != System.Data.ConnectionState.Open)
+            if (connection.State != ConnectionState.Open)
                 connection.Open();
             using (SQLiteCommand command = new SQLiteCommand(connection))
             {
@@ -100,15 +100,14 @@ namespace Torbedex.GlassConfigurator.Connector
         /// <returns>the number of rows affected</returns>
         public int ExecuteQuery(String query)
         {
-            if (connection.State != System.Data.ConnectionState.Open)
+            if (connection.State != ConnectionState.Open)
                 connection.Open();
             using (SQLiteCommand command = new SQLiteCommand(connection))
             {
                 try
                 {
                     command.CommandText = query;
-                    int rows = command.ExecuteNonQuery();
-                    return rows;
+                    return command.ExecuteNonQuery();
                 }
                 finally
                 {
