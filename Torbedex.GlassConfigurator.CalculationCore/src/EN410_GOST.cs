@@ -86,10 +86,10 @@ namespace Torbedex.GlassConfigurator.CalculationCore
                 }
             }
 
-            floatPreperation(floats);
+            floatPreparation(floats);
 
             List<Measurement> substrates = new List<Measurement>();
-            // Takes the float's measurement at exactly its own thickness, which floatPreperation
+            // Takes the float's measurement at exactly its own thickness, which floatPreparation
             // guarantees exists, and puts it on the 10 nm grid.
             foreach (Float current in floats)
             {
@@ -128,7 +128,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
                     calculateRa(tauLambda);
                     // Colour sums index 5 nm keys directly, so the spectra must be interpolated
                     // first or a lookup throws.
-                    calculateColorValues2(interpolateDictIntDouble(tauLambda), interpolateDictIntDouble(rhoOutLambda), interpolateDictIntDouble(rhoInLambda), interpolateDictIntDouble(tauLambda), interpolateDictIntDouble(rhoOutLambda), interpolateDictIntDouble(rhoInLambda));
+                    calculateColorValuesWithReversedStack(interpolateDictIntDouble(tauLambda), interpolateDictIntDouble(rhoOutLambda), interpolateDictIntDouble(rhoInLambda), interpolateDictIntDouble(tauLambda), interpolateDictIntDouble(rhoOutLambda), interpolateDictIntDouble(rhoInLambda));
 
                     calculateTauERhoEoutRhoEin(tauLambda, rhoOutLambda, rhoInLambda);
 
@@ -230,7 +230,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
                     // Overrides the inside reflection with the reversed-stack value.
                     calculateRhoVin(tauFloat12, rhoOutFloat12, rhoInFloat12);
                     calculateRa(tau);
-                    calculateColorValues2(interpolateDictIntDouble(tau), interpolateDictIntDouble(rho1), interpolateDictIntDouble(rho_1), interpolateDictIntDouble(tauFloat12), interpolateDictIntDouble(rhoOutFloat12), interpolateDictIntDouble(rhoInFloat12));
+                    calculateColorValuesWithReversedStack(interpolateDictIntDouble(tau), interpolateDictIntDouble(rho1), interpolateDictIntDouble(rho_1), interpolateDictIntDouble(tauFloat12), interpolateDictIntDouble(rhoOutFloat12), interpolateDictIntDouble(rhoInFloat12));
 
                     calculateTauERhoEoutRhoEin(tau, rho1, rho_1);
                     calculateRhoEin(tauFloat12, rhoOutFloat12, rhoInFloat12);
@@ -344,7 +344,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
                     calculateTauVRhoVoutRhoVin(tau_, rho1_, rho_1_);
                     calculateRhoVin(tauFloat31_, rhoOutFloat31_, rhoInFloat31_);
                     calculateRa(tau_);
-                    calculateColorValues2(interpolateDictIntDouble(tau_), interpolateDictIntDouble(rho1_), interpolateDictIntDouble(rho_1_), interpolateDictIntDouble(tauFloat31_), interpolateDictIntDouble(rhoOutFloat31_), interpolateDictIntDouble(rhoInFloat31_));
+                    calculateColorValuesWithReversedStack(interpolateDictIntDouble(tau_), interpolateDictIntDouble(rho1_), interpolateDictIntDouble(rho_1_), interpolateDictIntDouble(tauFloat31_), interpolateDictIntDouble(rhoOutFloat31_), interpolateDictIntDouble(rhoInFloat31_));
 
                     calculateTauERhoEoutRhoEin(tau_, rho1_, rho_1_);
                     calculateRhoEin(tauFloat31_, rhoOutFloat31_, rhoInFloat31_);
@@ -1102,7 +1102,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
         {
             Float resultVsgElement = new Float();
 
-            double thikcness = 0;
+            double thickness = 0;
             string manufacturer = "calcCoreIntern";
             string product = "calcVSG";
             string category = "temp";
@@ -1112,12 +1112,12 @@ namespace Torbedex.GlassConfigurator.CalculationCore
 
             foreach (IConfigurationElement item in vsgElements)
             {
-                thikcness += item.Thickness; // get thickness of vsg 
+                thickness += item.Thickness; // get thickness of vsg 
             }
-            List<Float> floatPreperation = new List<Float>();
-            floatPreperation.Add((Float)vsgElements[0]);
-            floatPreperation.Add((Float)vsgElements[2]);
-            this.floatPreperation(floatPreperation);
+            List<Float> laminateFloats = new List<Float>();
+            laminateFloats.Add((Float)vsgElements[0]);
+            laminateFloats.Add((Float)vsgElements[2]);
+            floatPreparation(laminateFloats);
 
             Measurement fMeasurement1Origin = null;
             foreach (Measurement item in ((Float)vsgElements[0]).FloatMeasurements)
@@ -1204,13 +1204,13 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             Dictionary<int, double> rho1TDictionary = calc["rhoT"];
             Dictionary<int, double> rho_1TDictionary = calc["rho_T"];
 
-            Measurement vsgMeasurement = new Measurement(thikcness);
+            Measurement vsgMeasurement = new Measurement(thickness);
             foreach (int item in tauTDictionary.Keys)
             {
                 vsgMeasurement.MeasurementItems.Add(new MeasurementItem(item, tauTDictionary[item], rho1TDictionary[item], rho_1TDictionary[item]));
             }
 
-            resultVsgElement.Thickness = thikcness;
+            resultVsgElement.Thickness = thickness;
             resultVsgElement.ManufacturerName = manufacturer;
             resultVsgElement.ProductName = product;
             resultVsgElement.Category = category;
@@ -1236,10 +1236,10 @@ namespace Torbedex.GlassConfigurator.CalculationCore
                 rho1TDictionary_ = calcWithoutCoating["rhoT"];
                 rho_1TDictionary_ = calcWithoutCoating["rho_T"];
 
-                Measurement texture = new Measurement(thikcness);
+                Measurement texture = new Measurement(thickness);
                 texture.ReferenceFloat = new Float();
 
-                Measurement innlami = new Measurement(thikcness);
+                Measurement innlami = new Measurement(thickness);
 
                 foreach (int item in tauTDictionary_.Keys)
                 {
@@ -1263,14 +1263,14 @@ namespace Torbedex.GlassConfigurator.CalculationCore
         /// </summary>
         private double correctEpsilon(double normalEpsilon)
         {
-            return 1.1887 * normalEpsilon - 0.4967 * Math.Pow(normalEpsilon, (double)2) + 0.2452 * Math.Pow(normalEpsilon, (double)3);
+            return 1.1887 * normalEpsilon - 0.4967 * Math.Pow(normalEpsilon, 2) + 0.2452 * Math.Pow(normalEpsilon, 3);
         }
 
         /// <summary>
         /// Adds a thickness-converted measurement to each float that lacks an exact one, so the
         /// later search for Thickness equality finds it.
         /// </summary>
-        private void floatPreperation(List<Float> floats)
+        private void floatPreparation(List<Float> floats)
         {
             Measurement measurement;
             foreach (Float current in floats)
@@ -3137,7 +3137,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
         /// reflection comes from the reversed stack. Every row is rounded to two decimals before it
         /// is stored.
         /// </summary>
-        private void calculateColorValues2(Dictionary<int, double> tauLambda, Dictionary<int, double> rhoOutLambda, Dictionary<int, double> rhoInLambda, Dictionary<int, double> tauLambdaMirrored, Dictionary<int, double> rhoOutLambdaMirrored, Dictionary<int, double> rhoInLambdaMirrored)
+        private void calculateColorValuesWithReversedStack(Dictionary<int, double> tauLambda, Dictionary<int, double> rhoOutLambda, Dictionary<int, double> rhoInLambda, Dictionary<int, double> tauLambdaMirrored, Dictionary<int, double> rhoOutLambdaMirrored, Dictionary<int, double> rhoInLambdaMirrored)
         {
             ColorValues.ValueRow outsideTau_A = new ColorValues.ValueRow();
             ColorValues.ValueRow outsideRho_A = new ColorValues.ValueRow();

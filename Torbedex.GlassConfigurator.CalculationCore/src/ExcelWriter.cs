@@ -35,15 +35,15 @@ namespace Torbedex.GlassConfigurator.CalculationCore
         /// Number of sheets written so far. It is also the 1-based index of the sheet last written,
         /// so each write call increments it before choosing a sheet.
         /// </summary>
-        private int mWorkbookCount;
+        private int mWorksheetCount;
 
         //Methods
         /// <summary>
         /// Constructor - creates new empty Excel application and Excel workbook.
         /// </summary>
-        public ExcelWriter(string filenName)
+        public ExcelWriter(string fileName)
         {
-            mFileName = filenName;
+            mFileName = fileName;
             //Create new Excel application
             try
             {
@@ -78,9 +78,9 @@ namespace Torbedex.GlassConfigurator.CalculationCore
         public void writeCoverSheet(Dictionary<string, List<string>> glazing, string projectName, string userName,
                                     string companyName)
         {
-            mWorkbookCount++;
+            mWorksheetCount++;
             //Adding worksheets to workbook if needed
-            if (mExcelWorkbook.Worksheets.Count < mWorkbookCount)
+            if (mExcelWorkbook.Worksheets.Count < mWorksheetCount)
             {
                 try
                 {
@@ -100,9 +100,9 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             Worksheet currentWorksheet;
             try
             {
-                // Worksheets is 1-based in the interop API, so mWorkbookCount can be used directly
+                // Worksheets is 1-based in the interop API, so mWorksheetCount can be used directly
                 // as the index.
-                currentWorksheet = (Worksheet)mExcelWorkbook.Worksheets[mWorkbookCount];
+                currentWorksheet = (Worksheet)mExcelWorkbook.Worksheets[mWorksheetCount];
             }
 
             catch (Exception e)
@@ -119,14 +119,14 @@ namespace Torbedex.GlassConfigurator.CalculationCore
                 maximumNumberOfSets = singleSet.Count > maximumNumberOfSets ? singleSet.Count : maximumNumberOfSets;
             }
 
-            //2D structure initilazation
+            //2D structure initialization
             Size2D sizeofTitleCell = new Size2D();
-            Point2D titleCellPozition = new Point2D();
-            Point2D glazingTablePozition = new Point2D();
+            Point2D titleCellPosition = new Point2D();
+            Point2D glazingTablePosition = new Point2D();
             Size2D glazingTableSize = new Size2D();
             Point2D projectDataPosition = new Point2D();
 
-            int explainationHeight = 1;
+            int explanationHeight = 1;
             int subsequentProjectSpace = 2;
 
             //Title cell size
@@ -134,13 +134,13 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             sizeofTitleCell.width = 1;
 
             //Title cell position
-            titleCellPozition.y = 1;
+            titleCellPosition.y = 1;
 
-            glazingTablePozition.x = 1;
-            glazingTablePozition.y = titleCellPozition.y + sizeofTitleCell.height;
+            glazingTablePosition.x = 1;
+            glazingTablePosition.y = titleCellPosition.y + sizeofTitleCell.height;
 
             //Glazing table size
-            glazingTableSize.height = maximumNumberOfSets + explainationHeight;
+            glazingTableSize.height = maximumNumberOfSets + explanationHeight;
             // Table width is one column per glazing key. Zero keys give a width of 0, and the
             // border ranges below then end one column left of where they start.
             glazingTableSize.width = glazing.Keys.Count;
@@ -148,13 +148,13 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             // Centres the title over the table. For example, 5 columns give 2.5, which rounds to
             // 3, and 4 columns give 2. With 0 columns the result is 0, which is not a valid Excel
             // column.
-            titleCellPozition.x = (int)Math.Round(glazingTableSize.width / 2d, MidpointRounding.AwayFromZero);
+            titleCellPosition.x = (int)Math.Round(glazingTableSize.width / 2d, MidpointRounding.AwayFromZero);
 
             //Project data position below the glazing table
-            projectDataPosition.x = glazingTablePozition.x;
+            projectDataPosition.x = glazingTablePosition.x;
             // Leaves two blank rows under the table. For example, 3 values in the tallest column
             // give a table height of 4 from row 2, so project data starts at row 2+4+2 = 8.
-            projectDataPosition.y = glazingTablePozition.y + glazingTableSize.height + subsequentProjectSpace;
+            projectDataPosition.y = glazingTablePosition.y + glazingTableSize.height + subsequentProjectSpace;
 
             //Adding project data and optical settings
             currentWorksheet.Cells[projectDataPosition.y, projectDataPosition.x] = "Project name:";
@@ -178,31 +178,31 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             ((Range)currentWorksheet.Cells[1, projectDataPosition.x + 1]).EntireColumn.AutoFit();
 
             //Write explanation
-            currentWorksheet.Cells[titleCellPozition.y, titleCellPozition.x] = "Glazing from external to internal:";
-            ((Range)currentWorksheet.Cells[titleCellPozition.y, titleCellPozition.x]).Font.Bold = true;
+            currentWorksheet.Cells[titleCellPosition.y, titleCellPosition.x] = "Glazing from external to internal:";
+            ((Range)currentWorksheet.Cells[titleCellPosition.y, titleCellPosition.x]).Font.Bold = true;
 
             //Write glazing to cells
-            int actualRowF = 0;
+            int actualRow = 0;
             // Collected here but not read afterwards.
             int largestRowNumber = 0;
-            int actualCollumn;
-            int rowCounter = glazingTablePozition.y;
-            int collumnCounter = glazingTablePozition.x;
+            int actualColumn;
+            int rowCounter = glazingTablePosition.y;
+            int columnCounter = glazingTablePosition.x;
             // Columns follow the dictionary's enumeration order, which the caller relies on for
             // outside-to-inside order. Dictionary<TKey,TValue> does not document a stable order.
-            foreach (var collumnCaptionKey in glazing.Keys)
+            foreach (var columnCaptionKey in glazing.Keys)
             {
                 try
                 {
                     //Write glazing
-                    actualRowF = rowCounter;
-                    actualCollumn = collumnCounter;
-                    currentWorksheet.Cells[actualRowF, actualCollumn] = collumnCaptionKey;
-                    ((Range)currentWorksheet.Cells[actualRowF, actualCollumn]).Font.Bold = true;
-                    foreach (var glazingCell in glazing[collumnCaptionKey])
+                    actualRow = rowCounter;
+                    actualColumn = columnCounter;
+                    currentWorksheet.Cells[actualRow, actualColumn] = columnCaptionKey;
+                    ((Range)currentWorksheet.Cells[actualRow, actualColumn]).Font.Bold = true;
+                    foreach (var glazingCell in glazing[columnCaptionKey])
                     {
-                        actualRowF++;
-                        currentWorksheet.Cells[actualRowF, actualCollumn] = glazingCell;
+                        actualRow++;
+                        currentWorksheet.Cells[actualRow, actualColumn] = glazingCell;
                     }
                 }
 
@@ -211,42 +211,42 @@ namespace Torbedex.GlassConfigurator.CalculationCore
                     throw new Exception("Could not write to worksheet cell! " + e.Message);
                 }
 
-                //Resize collums containing glazing
-                ((Range)currentWorksheet.Cells[1, actualCollumn]).EntireColumn.AutoFit();
+                //Resize columns containing glazing
+                ((Range)currentWorksheet.Cells[1, actualColumn]).EntireColumn.AutoFit();
 
-                //Increase pozition variables
-                largestRowNumber = largestRowNumber < actualRowF ? actualRowF : largestRowNumber;
+                //Increase position variables
+                largestRowNumber = largestRowNumber < actualRow ? actualRow : largestRowNumber;
                 // Each column restarts at the caption row, so all columns share the same top edge.
-                actualRowF = rowCounter;
-                collumnCounter++;                
+                actualRow = rowCounter;
+                columnCounter++;                
             }
 
             //Make around borders of tables
-            Range rangeArea = currentWorksheet.get_Range(currentWorksheet.Cells[glazingTablePozition.y,
-                                                                glazingTablePozition.x],
-                                   currentWorksheet.Cells[glazingTablePozition.y + glazingTableSize.height - 1,
-                                                          glazingTablePozition.x + glazingTableSize.width - 1]);
+            Range rangeArea = currentWorksheet.get_Range(currentWorksheet.Cells[glazingTablePosition.y,
+                                                                glazingTablePosition.x],
+                                   currentWorksheet.Cells[glazingTablePosition.y + glazingTableSize.height - 1,
+                                                          glazingTablePosition.x + glazingTableSize.width - 1]);
             // Outer border of the whole table. Its size comes from glazingTableSize and not from
             // the rows actually written.
             rangeArea.BorderAround(XlLineStyle.xlContinuous, XlBorderWeight.xlThin, XlColorIndex.xlColorIndexAutomatic, 1);
 
-            Range rangeTitle = currentWorksheet.get_Range(currentWorksheet.Cells[glazingTablePozition.y,
-                                                                glazingTablePozition.x],
-                                   currentWorksheet.Cells[glazingTablePozition.y + explainationHeight - 1,
-                                                          glazingTablePozition.x + glazingTableSize.width - 1]);
-            // With explainationHeight = 1 this borders only the caption row, which sets it off
+            Range rangeTitle = currentWorksheet.get_Range(currentWorksheet.Cells[glazingTablePosition.y,
+                                                                glazingTablePosition.x],
+                                   currentWorksheet.Cells[glazingTablePosition.y + explanationHeight - 1,
+                                                          glazingTablePosition.x + glazingTableSize.width - 1]);
+            // With explanationHeight = 1 this borders only the caption row, which sets it off
             // from the values.
             rangeTitle.BorderAround(XlLineStyle.xlContinuous, XlBorderWeight.xlThin, XlColorIndex.xlColorIndexAutomatic, 1);           
 
-            //Make vertical seperating lines between columns
+            //Make vertical separating lines between columns
             for (int i = 0; i < glazingTableSize.width; i++)
             {
                 // Bordering each column on its own draws the dividers between them.
-                Range verticaLineRange = currentWorksheet.get_Range(currentWorksheet.Cells[glazingTablePozition.y,
-                                                                        glazingTablePozition.x + i],
-                                       currentWorksheet.Cells[glazingTablePozition.y + glazingTableSize.height - 1,
-                                                              glazingTablePozition.x + i]);
-                verticaLineRange.BorderAround(XlLineStyle.xlContinuous, XlBorderWeight.xlThin, XlColorIndex.xlColorIndexAutomatic, 1);
+                Range verticalLineRange = currentWorksheet.get_Range(currentWorksheet.Cells[glazingTablePosition.y,
+                                                                        glazingTablePosition.x + i],
+                                       currentWorksheet.Cells[glazingTablePosition.y + glazingTableSize.height - 1,
+                                                              glazingTablePosition.x + i]);
+                verticalLineRange.BorderAround(XlLineStyle.xlContinuous, XlBorderWeight.xlThin, XlColorIndex.xlColorIndexAutomatic, 1);
             }
 
             //Change Excel worksheet index name
@@ -270,9 +270,9 @@ namespace Torbedex.GlassConfigurator.CalculationCore
         /// </summary>
         public void writeToWorksheet(Dictionary<string, List<double>> table, string name)
         {
-            mWorkbookCount++;
+            mWorksheetCount++;
             //Adding worksheets to workbook if needed
-            if (mExcelWorkbook.Worksheets.Count < mWorkbookCount)
+            if (mExcelWorkbook.Worksheets.Count < mWorksheetCount)
             {
                 try
                 {
@@ -289,7 +289,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             Worksheet currentWorksheet;
             try
             {
-                currentWorksheet = (Worksheet)mExcelWorkbook.Worksheets[mWorkbookCount];
+                currentWorksheet = (Worksheet)mExcelWorkbook.Worksheets[mWorksheetCount];
             }
 
             catch (Exception e)
@@ -300,21 +300,20 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             int rowCounter = 1;
             // Starts at 0 because it is incremented before each write, so the first key goes to
             // column 1.
-            int collumnCounter = 0;
+            int columnCounter = 0;
             foreach (var simulationCaptionKey in table.Keys)
             {
-                collumnCounter++;
+                columnCounter++;
                 try
                 {
                     // Each key becomes a header in row 1 and its values fill the rows beneath it.
-                    currentWorksheet.Cells[rowCounter, collumnCounter] = simulationCaptionKey;
+                    currentWorksheet.Cells[rowCounter, columnCounter] = simulationCaptionKey;
 
                     //Write steps
                     foreach (var simulationRow in table[simulationCaptionKey])
                     {
-                        double step = simulationRow;
                         rowCounter++;
-                        currentWorksheet.Cells[rowCounter, collumnCounter] = step;
+                        currentWorksheet.Cells[rowCounter, columnCounter] = simulationRow;
                     }
                 }
 
@@ -350,11 +349,11 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             {
                 // Removes the default sheets that were never written. They always sit after the
                 // used ones, because sheets are taken in index order.
-                if (mExcelWorkbook.Worksheets.Count > mWorkbookCount)
+                if (mExcelWorkbook.Worksheets.Count > mWorksheetCount)
                 {
                     // Deletes from the highest index down, so removing a sheet does not shift the
                     // indices still to be visited.
-                    for (int i = mExcelWorkbook.Worksheets.Count; i > mWorkbookCount; i--)
+                    for (int i = mExcelWorkbook.Worksheets.Count; i > mWorksheetCount; i--)
                     {
                         var worksheet = (Worksheet)mExcelWorkbook.Worksheets[i];
                         // If DisplayAlerts is on, Excel may ask for confirmation here.
