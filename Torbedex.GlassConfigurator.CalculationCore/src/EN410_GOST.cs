@@ -1107,8 +1107,8 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             string product = "calcVSG";
             string category = "temp";
 
-            bool ohLayers = false;
-            bool fLayers = false;
+            bool coatingPosition2 = false;
+            bool coatingPosition3 = false;
 
             foreach (IConfigurationElement item in vsgElements)
             {
@@ -1145,7 +1145,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             Dictionary<string, Dictionary<int, double>> c_1 = null;
             if (((Float)vsgElements[0]).RightLayer != null)
             {
-                ohLayers = true;
+                coatingPosition2 = true;
                 if (((Float)vsgElements[0]).RightLayer.Measurements.Count == 0)
                 {
                     throw new Exception("no coating on film");
@@ -1165,7 +1165,7 @@ namespace Torbedex.GlassConfigurator.CalculationCore
             Dictionary<string, Dictionary<int, double>> c_3 = null;
             if (((Float)vsgElements[2]).LeftLayer != null)
             {
-                fLayers = true;
+                coatingPosition3 = true;
                 if (((Float)vsgElements[2]).LeftLayer.Measurements.Count == 0)
                 {
                     throw new Exception("no coating on film");
@@ -1188,11 +1188,11 @@ namespace Torbedex.GlassConfigurator.CalculationCore
                 }
             }
             // calculate vsg spectral values
-            Dictionary<string, Dictionary<int, double>> calc = calculateVSG(tauF1, rhoOutF1, rhoInF1, tauF3, rhoOutF3, rhoInF3, tauFilm, ohLayers ? c_1["r1"] : null, ohLayers ? c_1["r2"] : null, ohLayers ? c_1["tc"] : null, fLayers ? c_3["r1"] : null, fLayers ? c_3["r2"] : null, fLayers ? c_3["tc"] : null, ohLayers, fLayers);
+            Dictionary<string, Dictionary<int, double>> calc = calculateVSG(tauF1, rhoOutF1, rhoInF1, tauF3, rhoOutF3, rhoInF3, tauFilm, coatingPosition2 ? c_1["r1"] : null, coatingPosition2 ? c_1["r2"] : null, coatingPosition2 ? c_1["tc"] : null, coatingPosition3 ? c_3["r1"] : null, coatingPosition3 ? c_3["r2"] : null, coatingPosition3 ? c_3["tc"] : null, coatingPosition2, coatingPosition3);
 
             // calculate vsg spectral values without the inner coating
             Dictionary<string, Dictionary<int, double>> calcWithoutCoating = null;
-            if (ohLayers || fLayers)
+            if (coatingPosition2 || coatingPosition3)
             {
                 if (((Float)vsgElements[0]).LeftLayer != null || ((Float)vsgElements[2]).RightLayer != null)
                 {
@@ -1236,21 +1236,21 @@ namespace Torbedex.GlassConfigurator.CalculationCore
                 rho1TDictionary_ = calcWithoutCoating["rhoT"];
                 rho_1TDictionary_ = calcWithoutCoating["rho_T"];
 
-                Measurement texture = new Measurement(thickness);
-                texture.ReferenceFloat = new Float();
+                Measurement coatedMeasurement = new Measurement(thickness);
+                coatedMeasurement.ReferenceFloat = new Float();
 
-                Measurement innlami = new Measurement(thickness);
+                Measurement uncoatedMeasurement = new Measurement(thickness);
 
                 foreach (int item in tauTDictionary_.Keys)
                 {
-                    texture.MeasurementItems.Add(new MeasurementItem(item, tauTDictionary[item], rho1TDictionary[item], rho_1TDictionary[item]));
-                    innlami.MeasurementItems.Add(new MeasurementItem(item, tauTDictionary_[item], rho1TDictionary_[item], rho_1TDictionary_[item]));
+                    coatedMeasurement.MeasurementItems.Add(new MeasurementItem(item, tauTDictionary[item], rho1TDictionary[item], rho_1TDictionary[item]));
+                    uncoatedMeasurement.MeasurementItems.Add(new MeasurementItem(item, tauTDictionary_[item], rho1TDictionary_[item], rho_1TDictionary_[item]));
                 }
                 // The dummy layer's measurement holds the spectra with the inner coating, and its
                 // reference float holds the spectra without it. Both are read by
                 // calculateFloatCoating.
-                mVsgInnenLami.AddLayerMeasurement(texture);
-                texture.ReferenceFloat.AddFloatMeasurement(innlami);
+                mVsgInnenLami.AddLayerMeasurement(coatedMeasurement);
+                coatedMeasurement.ReferenceFloat.AddFloatMeasurement(uncoatedMeasurement);
             }
             return resultVsgElement;
         }
