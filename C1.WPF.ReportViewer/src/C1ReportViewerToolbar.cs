@@ -341,11 +341,11 @@ namespace C1.WPF.ReportViewer
 
         static void OnViewerPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var ct = d as C1ReportViewerToolbar;
-            var oc = (C1ReportViewer)e.OldValue;
+            var toolbar = d as C1ReportViewerToolbar;
+            var oldViewer = (C1ReportViewer)e.OldValue;
             // OnViewerChanged reads the new value from Viewer and receives only the old one, to
             // unsubscribe from it.
-            ct.OnViewerChanged(oc);
+            toolbar.OnViewerChanged(oldViewer);
         }
 
         /// <summary>

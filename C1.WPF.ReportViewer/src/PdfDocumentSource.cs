@@ -139,7 +139,7 @@ namespace C1.WPF.ReportViewer
         private class PdfPageElementWrapper : ContentPresenter
         {
             private Rect _clip = Rect.Empty;
-            private bool _addedInthisLayoutPass = false;
+            private bool _addedInThisLayoutPass = false;
 
             private double _zoom;
 
@@ -168,7 +168,7 @@ namespace C1.WPF.ReportViewer
             protected override Size ArrangeOverride(Size finalSize)
             {
                 // Reset each pass; true only when the element was attached in this same call.
-                _addedInthisLayoutPass = false;
+                _addedInThisLayoutPass = false;
 
                 if (LayoutClip.IsEmpty)
                 {
@@ -187,7 +187,7 @@ namespace C1.WPF.ReportViewer
                     if (Content == null)
                         if (PageElement != null)
                         {
-                            _addedInthisLayoutPass = true;
+                            _addedInThisLayoutPass = true;
                             Content = PageElement;
                             Loader.Add(this);
                         }
@@ -199,7 +199,7 @@ namespace C1.WPF.ReportViewer
                 {
                     // A just-attached element is not arranged here; its own layout pass handles it
                     // after the content change.
-                    if (!_addedInthisLayoutPass)
+                    if (!_addedInThisLayoutPass)
                         PageElement.Arrange(new Rect(new Point(0, 0), finalSize));
                 }
 

@@ -210,7 +210,7 @@ namespace C1.WPF.ReportViewer
                 var w = GetInt("/Width");
                 var h = GetInt("/Height");
                 int k = 0;
-                bool bi = false;
+                bool blackIs1 = false;
                 bool align = false;
                 object o;
                 if (decodeParms != null)
@@ -218,7 +218,7 @@ namespace C1.WPF.ReportViewer
                     if (decodeParms.TryGetValue("/K", out o))
                         int.TryParse(o.ToString(), out k);
                     if (decodeParms.TryGetValue("/BlackIs1", out o))
-                        bool.TryParse(o.ToString(), out bi);
+                        bool.TryParse(o.ToString(), out blackIs1);
                     if (decodeParms.TryGetValue("/EncodedByteAlign", out o))
                         bool.TryParse(o.ToString(), out align);
                 }
@@ -238,10 +238,10 @@ namespace C1.WPF.ReportViewer
                     if (fax.fails > 0)
                     {
                         var tmp = new byte[decodedSize];
-                        int savedfails = fax.fails;
+                        int savedFails = fax.fails;
                         fax.SetOptions(1, 2, options, 0);
                         fax.DecodeRaw(tmp, data, w, h);
-                        if (fax.fails < savedfails)
+                        if (fax.fails < savedFails)
                         {
                             decodedData = tmp;
                         }
@@ -249,10 +249,10 @@ namespace C1.WPF.ReportViewer
                 }
                 else
                 {
-                    var h2t6 = new TIFFFaxDecoder(1, w, h);
-                    h2t6.DecodeT6(decodedData, data, 0, h, 0);
+                    var t6Decoder = new TIFFFaxDecoder(1, w, h);
+                    t6Decoder.DecodeT6(decodedData, data, 0, h, 0);
                 }
-                if (!bi)
+                if (!blackIs1)
                 {
                     int count = decodedData.Length;
                     for (int i = 0; i < count; i++)

@@ -87,9 +87,9 @@ namespace C1.WPF.ReportViewer
         }
         private PdfPage GetPage(PdfObject obj)
         {
-            foreach (var pg in this.Parser.Pages)
-                if (object.Equals(pg.PdfObject, obj))
-                    return pg;
+            foreach (var destArray in this.Parser.Pages)
+                if (object.Equals(destArray.PdfObject, obj))
+                    return destArray;
             return null;
         }
         private PdfPage GetPage(string name)
@@ -113,12 +113,12 @@ namespace C1.WPF.ReportViewer
                                     var dest = PdfObject.AsList(list[i + 1]);
                                     if (dest != null && dest.Count > 0)
                                         return GetPage(dest[0] as PdfObject);
-                                    var obj2 = list[i + 1] as PdfObject;
-                                    if (obj2 != null)
+                                    var destDictionary = list[i + 1] as PdfObject;
+                                    if (destDictionary != null)
                                     {
-                                        var pg = obj2.GetValue("/D") as List<object>;
-                                        if (pg != null && pg.Count > 0)
-                                            return GetPage(pg[0] as PdfObject);
+                                        var destArray = destDictionary.GetValue("/D") as List<object>;
+                                        if (destArray != null && destArray.Count > 0)
+                                            return GetPage(destArray[0] as PdfObject);
                                     }
                                     return null;
                                 }
