@@ -123,7 +123,7 @@ namespace Torbedex.GlassConfigurator.Tests
             FTPproperties refused = servers[0];
             refused.FTPuser = "intruder";
             FTPclient ftp = new FTPclient(new List<FTPproperties> { refused }, local);
-            Assert.Null(ftp.Adress);
+            Assert.Null(ftp.Address);
             ftp.CheckForNewDatabase(0);
             ftp.CheckForNewDocuments();
             Assert.False(ftp.HasDatabaseUpdates);

@@ -385,7 +385,7 @@ namespace GUI
             }
             catch (Exception ex)
             {
-                HandleExecption(ex);
+                HandleException(ex);
             }
             finally
             {
@@ -423,7 +423,7 @@ namespace GUI
             }
             catch (Exception ex)
             {
-                HandleExecption(ex);
+                HandleException(ex);
             }
         }
 
@@ -482,7 +482,7 @@ namespace GUI
                 }
                 catch (Exception ex)
                 {
-                    HandleExecption(ex);
+                    HandleException(ex);
                 }
 
                 RedrawStackPanel();
@@ -505,7 +505,7 @@ namespace GUI
                 }
                 catch (Exception ex)
                 {
-                    HandleExecption(ex);
+                    HandleException(ex);
                 }
 
                 RedrawStackPanel();
@@ -729,7 +729,7 @@ namespace GUI
             markedForTerminating = true;
         }
 
-        private void HandleExecption(Exception ex)
+        private void HandleException(Exception ex)
         {
             try
             {
@@ -914,9 +914,7 @@ namespace GUI
 
         public string GetStringFromImage(string imagePath)
         {
-            string base64String = Convert.ToBase64String(File.ReadAllBytes(imagePath));
-
-            return base64String;
+            return Convert.ToBase64String(File.ReadAllBytes(imagePath));
         }
 
         private void EditReportXML(string sourceXMLFile, string targetXMLFile, string sourceReportSourceStaticData, string sourceReportGlasconfigurationData)
@@ -1064,7 +1062,7 @@ namespace GUI
             }
             catch (Exception ex)
             {
-                HandleExecption(ex);
+                HandleException(ex);
             };
 
             return null;
@@ -1234,7 +1232,7 @@ namespace GUI
                     {
                         string argument = currentLocation + "\\downloader.exe ";
 
-                        Process.Start(argument, ftp.Adress + " " + ftp.User + " " + ftp.Password);
+                        Process.Start(argument, ftp.Address + " " + ftp.User + " " + ftp.Password);
                         Close();
                     }
                 }

@@ -9,7 +9,7 @@ namespace GUI.PDFs
     {
         #region Properties
         private bool ftpIsValid = false;
-        public string Adress { set; get; }
+        public string Address { set; get; }
         public string User { set; get; }
         public string Password { set; get; }
         private int updateSizeKB = 0;
@@ -60,7 +60,7 @@ namespace GUI.PDFs
                 try {
                     if (CheckConnection(Ftp))
                     {
-                        this.Adress = Ftp.FTPname;
+                        this.Address = Ftp.FTPname;
                         this.User = Ftp.FTPuser;
                         this.Password = Ftp.FTPpassword;
                         ftpIsValid = true;
@@ -89,11 +89,11 @@ namespace GUI.PDFs
             response.Close();
             ret = true;
             }
-            catch (Exception ex) { ret = false; }
+            catch { ret = false; }
             return ret;
         }
         #endregion
-        #region DownloadMethodes
+        #region DownloadMethods
         /// <summary>
         /// Liefert eine Liste aller Dateien im RemoteFolder des FTP Servers ohne Pfad
         /// </summary>
@@ -150,11 +150,11 @@ namespace GUI.PDFs
                     byte[] fileData;
                     if (remoteFolder == "")
                     {
-                        fileData = request.DownloadData("ftp://" + Adress + "/" + filename);
+                        fileData = request.DownloadData("ftp://" + Address + "/" + filename);
                     }
                     else
                     {
-                        fileData = request.DownloadData("ftp://" + Adress + "/" + remoteFolder + "/" + filename);
+                        fileData = request.DownloadData("ftp://" + Address + "/" + remoteFolder + "/" + filename);
                     }
                     using (FileStream file = File.Create(destinationFolder + "/" + destinationFile))
                     {
@@ -189,21 +189,21 @@ namespace GUI.PDFs
         {
             try
             {
-                string s;
+                string url;
                 if (remoteDir == "")
                 {
-                    s = "ftp://" + Adress + "/" + file;
+                    url = "ftp://" + Address + "/" + file;
                 }
                 else
                 {
-                    s = "ftp://" + Adress + "/" + remoteDir + "/" + file;
+                    url = "ftp://" + Address + "/" + remoteDir + "/" + file;
                 }
-                Uri u = new Uri(s);
-                if (u.Scheme != Uri.UriSchemeFtp)
+                Uri uri = new Uri(url);
+                if (uri.Scheme != Uri.UriSchemeFtp)
                 {
                     return;
                 }
-                FtpWebRequest req = (FtpWebRequest)FtpWebRequest.Create(u);
+                FtpWebRequest req = (FtpWebRequest)FtpWebRequest.Create(uri);
                 req.Credentials = new NetworkCredential(User, Password);
                 req.KeepAlive = false;
                 req.Method = WebRequestMethods.Ftp.DownloadFile;
@@ -224,7 +224,7 @@ namespace GUI.PDFs
                 ostream.Close();
                 res.Close();
             }
-            catch (Exception ex)
+            catch
             {
             }
         }
