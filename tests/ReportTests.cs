@@ -45,7 +45,7 @@ namespace Torbedex.GlassConfigurator.Tests
             run("CreateReportingGlasConfigurationXML", new object[] { Path.Combine(dir, "ReportGlasconfigurationData.xml") });
             run("CreateReportingReportSpectralValuesXML", new object[] { Path.Combine(dir, "ReportSpectralValues.xml"), result.SpectralValueList });
             run("CreateReportingReportColorValuesInside", new object[] { Path.Combine(Templates, "ReportColorValuesInsideTemplate.xml"), Path.Combine(dir, "ReportColorValuesInside.xml"), result });
-            run("CreateReportingReportColorValuesOutsite", new object[] { Path.Combine(Templates, "ReportColorValuesOutsideTemplate.xml"), Path.Combine(dir, "ReportColorValuesOutside.xml"), result });
+            run("CreateReportingReportColorValuesOutside", new object[] { Path.Combine(Templates, "ReportColorValuesOutsideTemplate.xml"), Path.Combine(dir, "ReportColorValuesOutside.xml"), result });
             return dir;
         }
 

@@ -424,7 +424,7 @@ namespace GUI
             File.WriteAllText(targetXMLFile, output, Encoding.UTF8);
         }
 
-        private void CreateReportingReportColorValuesOutsite(string templateFile, string targetXMLFile, INormResult calcResult)
+        private void CreateReportingReportColorValuesOutside(string templateFile, string targetXMLFile, INormResult calcResult)
         {
             StringBuilder builder = new StringBuilder();
             string[] lines = File.ReadAllLines(templateFile, Encoding.UTF8);

@@ -834,7 +834,7 @@ namespace GUI
         private void bgwReport2_DoWork(object sender, DoWorkEventArgs e)
         {
             CreateReportingReportColorValuesInside(currentLocation + "\\Report\\ReportColorValuesInsideTemplate.xml", currentLocation + "\\Report\\ReportColorValuesInside.xml", calcResult);
-            CreateReportingReportColorValuesOutsite(currentLocation + "\\Report\\ReportColorValuesOutsideTemplate.xml", currentLocation + "\\Report\\ReportColorValuesOutside.xml", calcResult);
+            CreateReportingReportColorValuesOutside(currentLocation + "\\Report\\ReportColorValuesOutsideTemplate.xml", currentLocation + "\\Report\\ReportColorValuesOutside.xml", calcResult);
         }
         /// <summary>
         /// A report step that threw ends the run with the error shown, as a failed calculation does.

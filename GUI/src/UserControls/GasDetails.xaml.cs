@@ -70,7 +70,7 @@ namespace GUI.UserControls
 
             // Filling the list can select the stored thickness, and that selection raises
             // GasChangedEvent during construction.
-            FillFloatThicknessList(gasMixture);
+            FillGasThicknessList(gasMixture);
         }
 
         public void UpdateLanguage()
@@ -203,7 +203,7 @@ namespace GUI.UserControls
         {
             if (((ComboBox)sender).SelectedItem != null)
             {
-                // Items are the doubles added in FillFloatThicknessList, so the conversion keeps
+                // Items are the doubles added in FillGasThicknessList, so the conversion keeps
                 // the value unchanged.
                 gasMixture.Thickness = Convert.ToDouble(((ComboBox)sender).SelectedItem);
                 GasChanged(gasMixture);
@@ -211,7 +211,7 @@ namespace GUI.UserControls
         }
 
 
-        private void FillFloatThicknessList(GasMixture gas)
+        private void FillGasThicknessList(GasMixture gas)
         {
             cbThickness.Items.Clear();
 
