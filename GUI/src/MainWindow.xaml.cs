@@ -60,7 +60,7 @@ namespace GUI
         private BackgroundWorker bgwReport2;
 
         private INormResult calcResult;
-        private FileTree ft; //for explorer to documents view
+        private FileTree fileTree; //for explorer to documents view
 
         private int pageCount = 6;
 
@@ -444,9 +444,9 @@ namespace GUI
         {
             dpDoc.Children.Clear();
             dpConfig.Height = 0;
-            ft = new FileTree(currentLocation + "\\PDFs\\" + ((MenuItem)sender).Tag.ToString() + "\\");
+            fileTree = new FileTree(currentLocation + "\\PDFs\\" + ((MenuItem)sender).Tag.ToString() + "\\");
 
-            dpDoc.Children.Add(ft);
+            dpDoc.Children.Add(fileTree);
         }
 
         #endregion

@@ -541,10 +541,10 @@ namespace GUI.UserControls
             {
                 expLeft.IsExpanded = true;
 
-                LayerDetails uc = new LayerDetails(glas.LeftLayer, glas, FloatSite.Left, myController);
+                LayerDetails leftLayerDetails = new LayerDetails(glas.LeftLayer, glas, FloatSite.Left, myController);
                 
-                uc.LayerChangedEvent += new EventHandler<MyLayerEventArgs>(ld_LayerChangedEvent);
-                expLeft.Content = uc;
+                leftLayerDetails.LayerChangedEvent += new EventHandler<MyLayerEventArgs>(ld_LayerChangedEvent);
+                expLeft.Content = leftLayerDetails;
 
             }
 
@@ -552,9 +552,9 @@ namespace GUI.UserControls
             {
                 expRight.IsExpanded = true;
 
-                LayerDetails ud = new LayerDetails(glas.RightLayer, glas, FloatSite.Right, myController);
-                ud.LayerChangedEvent += new EventHandler<MyLayerEventArgs>(ld_LayerChangedEvent);
-                expRight.Content = ud;
+                LayerDetails rightLayerDetails = new LayerDetails(glas.RightLayer, glas, FloatSite.Right, myController);
+                rightLayerDetails.LayerChangedEvent += new EventHandler<MyLayerEventArgs>(ld_LayerChangedEvent);
+                expRight.Content = rightLayerDetails;
 
             }
             try
