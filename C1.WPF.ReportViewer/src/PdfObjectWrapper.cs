@@ -87,9 +87,9 @@ namespace C1.WPF.ReportViewer
         }
         private PdfPage GetPage(PdfObject obj)
         {
-            foreach (var destArray in this.Parser.Pages)
-                if (object.Equals(destArray.PdfObject, obj))
-                    return destArray;
+            foreach (var pg in this.Parser.Pages)
+                if (object.Equals(pg.PdfObject, obj))
+                    return pg;
             return null;
         }
         private PdfPage GetPage(string name)
